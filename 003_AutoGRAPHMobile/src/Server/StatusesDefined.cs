@@ -1,0 +1,34 @@
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Xamarin.Forms;
+using System.Net.Http;
+using AutoGRAPHMobile.Classes.Contents;
+using AutoGRAPHMobile.LocalBase;
+using AutoGRAPHMobile.Server.QueryObjects;
+
+namespace AutoGRAPHMobile.Server {
+	/// <summary>
+	/// Members take values by position from zero, so inserting one renumbers every later member.
+	/// </summary>
+	public enum StatusesDefinedType {
+		Condition,
+		Value,
+		Device,
+		GeoFence,
+		Driver,
+		Implement,
+		Route,
+		GeoFenceType,
+		StatusType,
+		Bits,
+		Task
+	}
+
+	/// <summary>
+	/// Node kinds: ORG and GRP.
+	/// </summary>
+	enum TypeSubNodes {
+		ORG,
+		GRP
+	}
+}
