@@ -8,12 +8,10 @@ using Android.OS;
 using static AutoGRAPHMobile.App;
 using AutoGRAPHMobile.Classes;
 using AutoGRAPHMobile.Classes.Notifications;
-using AutoGRAPHMobile.Resources.Custom;
 using AutoGRAPHMobile.Server;
 using Java.Lang;
 using Xamarin.Forms;
 using Android.Util;
-using Settings = AutoGRAPHMobile.App.Settings;
 
 namespace AGMobileBaseLibrary.Droid
 {
@@ -64,7 +62,7 @@ namespace AGMobileBaseLibrary.Droid
 
         public static void SendAlertDialog(string messageBody, string title, IDictionary<string, string> data, DateTime date)
         {
-            SendAlertDialog(messageBody, title, data, date, PushEventType.Simple);
+            SendAlertDialog(messageBody, title, data, date, PushEventType.ReceivedMessage);
         }
         public static void SendAlertDialog(string messageBody, string title, IDictionary<string, string> data, DateTime date, PushEventType pushEventType)
         {
@@ -76,7 +74,7 @@ namespace AGMobileBaseLibrary.Droid
 
 					// Only ordinary pushes play the default notification sound; other event types
 					// are passed to screens silently.
-					if (pushEventType == PushEventType.Simple)
+					if (pushEventType == PushEventType.ReceivedMessage)
 					{
 						var notification = RingtoneManager.GetDefaultUri(RingtoneType.Notification);
 						// Uses the activity set by Init; if Init was never called the failure is

@@ -4,13 +4,11 @@ using Xamarin.Forms.Xaml;
 
 using AutoGRAPHMobile.Classes;
 using AutoGRAPHMobile.Classes.Brands;
-using AutoGRAPHMobile.Classes.Views.MainPages;
 using XamarinLibrary.Logs;
 using AutoGRAPHMobile.Classes.Notifications;
 using AutoGRAPHMobile.Dependency;
 using AutoGRAPHMobile.ViewModels;
 using AutoGRAPHMobile.Logs;
-using AutoGRAPHMobile.Classes.Views.StartPages;
 using Plugin.DeviceInfo;
 using XamarinLibrary.Dependency;
 

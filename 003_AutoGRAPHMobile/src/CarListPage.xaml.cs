@@ -597,12 +597,12 @@ namespace AutoGRAPHMobile
 
                     NavigationLogging("SelectPopupListOrgExt", ChangeUiActionType.Show);
                     selectPopupListOrgExt = new SelectPopupList<Organization>(
-                        title: AGResources.StringOrganizations.ToUpper(),
-                        colorTitleBackground: Color.FromHex("#3e79b2"),
-                        lItems: _account.organizations,
-                        propName: "name",
-                        strTextCancel: AGResources.StringCancel.ToUpper(),
-                        dataTemplateItem: new DataTemplate(typeof(Cells.OrganizationCell)))
+                        text: AGResources.StringOrganizations.ToUpper(),
+                        colorBackground: Color.FromHex("#3e79b2"),
+                        listItems: _account.organizations,
+                        memberName: "name",
+                        textCancel: AGResources.StringCancel.ToUpper(),
+                        dataTemplate: new DataTemplate(typeof(Cells.OrganizationCell)))
                     {
                         ImageButtonClose = "buttonLogin.png",
                         TextColorClose = (Color)Application.Current.Resources["TextColorButton"],

@@ -170,9 +170,9 @@ namespace AutoGRAPHMobile
 
                 arrayStageDetail = new BaseDetail[]
                         {
-                            new StandartStages(account, "InfoTrips", "StatusIcons/Trips", "ic_tab_trips.png", "ic_tab_trips_y.png", null),
-                            new StandartStages(account, "InfoStops", "StatusIcons/Park 1", "ic_tab_parks.png", "ic_tab_parks_y.png", null),
-                            new StandartStages(account, "InfoCP", "StatusIcons/Geo zone 2", "ic_tab_points.png", "ic_tab_points_y.png", null),
+                            new StandartStages(account, "InfoTrips", "StatusIcons/Trips", "ic_tab_trips.png", "ic_tab_trips_y.png", null, null),
+                            new StandartStages(account, "InfoStops", "StatusIcons/Park 1", "ic_tab_parks.png", "ic_tab_parks_y.png", null, null),
+                            new StandartStages(account, "InfoCP", "StatusIcons/Geo zone 2", "ic_tab_points.png", "ic_tab_points_y.png", null, null),
                                 new StandartStages(account,"InfoRefills", "StatusIcons/Fuel up 1", "ic_tab_refill.png","ic_tab_refill_y.png" , new DataTemplate(typeof(FuelItemCell)),new FuelItemView()),
                         };
                 App.LoggingService.Info(string.Format("DetailPage: {0} arrayExternalStages = null", car.ToString()));

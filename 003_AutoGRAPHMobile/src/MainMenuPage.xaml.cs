@@ -3,13 +3,11 @@ using AutoGRAPHMobile.Classes.Maps;
 using AutoGRAPHMobile.MyElements;
 using AutoGRAPHMobile.Resources;
 using AutoGRAPHMobile.ViewModels;
-using AutoGRAPHMobile.Views;
 using System;
 using System.Linq;
 using XamarinLibrary;
 using XamarinLibrary.Logs;
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace AutoGRAPHMobile
 {
@@ -62,7 +60,7 @@ namespace AutoGRAPHMobile
             // The switch state comes from the service, so the menu shows the last saved mode: on
             // means single day, off means range.
             sDay.IsToggled = SelectorDateTimeService.GetDay();
-            selectorDateTime.SetMode(sDay.IsToggled ? ModeSelectorDateTime.day : ModeSelectorDateTime.period);
+            selectorDateTime.SetMode(sDay.IsToggled ? ModeSelectorDateTime.OneDay : ModeSelectorDateTime.ManyDay);
             var detailProps = SelectorDateTimeService.GetDateTime();
             selectorDateTime.SetDateTime(detailProps.startDate, detailProps.endDate);
             // Called when the user edits dates; the service stores the range, then raises its
@@ -150,7 +148,7 @@ namespace AutoGRAPHMobile
         private void sDay_Toggled(object sender, ToggledEventArgs e)
         {
             LogUtility.NavigationLogging($"sDay {sDay.IsToggled}", this, ChangeUiActionType.PushButton);
-            selectorDateTime.SetMode(sDay.IsToggled ? ModeSelectorDateTime.day : ModeSelectorDateTime.period);
+            selectorDateTime.SetMode(sDay.IsToggled ? ModeSelectorDateTime.OneDay : ModeSelectorDateTime.ManyDay);
             SelectorDateTimeService.SetDay(sDay.IsToggled);
             SelectorDateTimeService.EventChage();
         }

@@ -240,7 +240,7 @@ namespace AutoGRAPHMobile
                     }
                     else
                     {
-                        if (loginServerResult.Type2FA == TwoFA.None)
+                        if (loginServerResult.Type2FA == TwoFA.Off)
                         {
                             UnsubscribePushNotification();
                             UnsubscribeSmsNotification();

@@ -4,7 +4,6 @@ namespace AutoGRAPHMobile.Droid {
 	
 	
 	/// <summary>Class containing all references to resource design time members.</summary>
-	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.0.0.73")]
 	public partial class Resource {
 		
 		public partial class Xml {

@@ -8,7 +8,7 @@ using Android.OS;
 using Android.Util;
 using Android.Widget;
 using AGMobileBaseLibrary.Droid;
-using AutoGRAPHMobile.App;
+using static AutoGRAPHMobile.App;
 using AutoGRAPHMobile.Dependency;
 using Firebase.Messaging;
 using Java.Lang;
@@ -156,7 +156,7 @@ namespace AGMobileCommonLibrary.Droid.Dependency
                             string body = data["BodyPush"];
                             string title = data["TitlePush"];
                             DroidPushNotificationsBase.SendAlertDialog(body, title, data,
-                                dateFCM, AutoGRAPHMobile.Classes.Notifications.PushEventType.AppStart);
+                                dateFCM, AutoGRAPHMobile.Classes.Notifications.PushEventType.ClickForStartApp);
                         }
                     }
                 }

@@ -9,6 +9,7 @@ using FFImageLoading.Forms;
 using FFImageLoading.Transformations;
 using FFImageLoading.Work;
 using MR.Gestures;
+using Grid = Xamarin.Forms.Grid;
 using Xamarin.Forms;
 using XamarinLibrary;
 using XamarinLibrary.Dependency;

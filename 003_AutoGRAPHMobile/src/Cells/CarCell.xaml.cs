@@ -8,9 +8,7 @@ namespace AutoGRAPHMobile.Cells
     using MyElements;
     using Rg.Plugins.Popup.Extensions;
     using Rg.Plugins.Popup.Services;
-    using Enums;
     using ViewModels;
-    using Views;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
     using FFImageLoading.Forms;

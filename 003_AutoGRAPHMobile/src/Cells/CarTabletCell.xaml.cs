@@ -2,7 +2,6 @@ using AutoGRAPHMobile.Classes;
 using AutoGRAPHMobile.ViewModels;
 using FFImageLoading.Transformations;
 using MR.Gestures;
-using ReusableControlAppTest;
 using Rg.Plugins.Popup.Extensions;
 using System.ComponentModel;
 using Xamarin.Forms;

@@ -14,7 +14,6 @@ using XamarinLibrary;
 using XamarinLibrary.Dependency;
 using Rg.Plugins.Popup.Extensions;
 using XamarinLibrary.Logs;
-using AutoGRAPHMobile.Views.Root;
 
 #endregion
 

@@ -36,7 +36,8 @@ namespace AutoGRAPHMobile.Classes
         YandexGo,
         UberRussiaTaxi,
         AppleMaps,
-        CityMobilTaxi
+        CityMobilTaxi,
+        Nothing
     }
 
     public enum MarketType

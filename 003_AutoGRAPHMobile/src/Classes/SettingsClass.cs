@@ -1,6 +1,5 @@
 #region
 
-using AutoGRAPHMobile.Adapters;
 using AutoGRAPHMobile.Server;
 using System;
 using XamarinLibrary.Logs;

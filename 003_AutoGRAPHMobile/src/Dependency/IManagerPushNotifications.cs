@@ -4,7 +4,6 @@ using AutoGRAPHMobile.ViewModels;
 using AutoGRAPHMobile.Classes;
 using System.Net.Http;
 using static System.Net.Mime.MediaTypeNames;
-using AutoGRAPHMobile.LocalBase;
 using AutoGRAPHMobile.Classes.Notifications;
 
 namespace AutoGRAPHMobile.Dependency {

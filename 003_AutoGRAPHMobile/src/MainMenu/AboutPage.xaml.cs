@@ -4,7 +4,6 @@ using AutoGRAPHMobile.ViewModels;
 
 namespace AutoGRAPHMobile.MainMenu
 {
-	[XamlFilePath("MainMenu\\AboutPage.xaml")]
 	public partial class AboutPage : BaseContentPage
 	{
 		public AboutPage()

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 namespace AutoGRAPHMobile.MainMenu
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
-	[XamlFilePath("MainMenu\\AllWhatsNewPage.xaml")]
 	public partial class AllWhatsNewPage : BaseContentPage
 	{
 		public AllWhatsNewPage()

@@ -1,7 +1,6 @@
 using System;
 using AutoGRAPHMobile.Resources;
 using AutoGRAPHMobile.Server;
-using AutoGRAPHMobile.Settings;
 using AutoGRAPHMobile.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,5 +1,6 @@
 using AutoGRAPHMobile.Classes;
 using AutoGRAPHMobile.ViewModels;
+using BarSelectorTouchTracking = AutoGRAPHMobile.Classes.BarSelectorTouchTracking;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,6 +1,6 @@
 using System;
 
-using AutoGRAPHMobile.Resources.AGResources;
+using static AutoGRAPHMobile.Resources.AGResources;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -115,7 +115,7 @@ namespace AutoGRAPHMobile.MyElements
                 // end 23:59, so no further correction happens.
                 EditStartEnd(TypeEditorChanged.StartDate);
             }
-            else if (mode == ModeSelectorDateTime.Hide)
+            else if (mode == ModeSelectorDateTime.None)
             {
                 labelTo.IsVisible = false;
                 labelFrom.IsVisible = false;

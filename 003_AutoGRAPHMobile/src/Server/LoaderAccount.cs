@@ -61,7 +61,7 @@ namespace AutoGRAPHMobile.Server
                        if (account != null)
                        {
                            // проверка 2FA
-                           if (account.Type2FA == TwoFA.No)
+                           if (account.Type2FA == TwoFA.Off)
                            {
                                //  Get information about the partner
                                PartnerInfo partnerInfo = await requestBuilder.GetPartnerInfo(strDomain);

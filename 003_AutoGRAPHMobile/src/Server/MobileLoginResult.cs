@@ -43,7 +43,7 @@ namespace AutoGRAPHMobile.Server
         [JsonProperty(PropertyName = "Token2FA")]
         internal String Token2FA;
         /// <summary>
-        /// Any value other than TwoFA.No means a second factor is needed, and the token must then
+        /// Any value other than TwoFA.Off means a second factor is needed, and the token must then
         /// be sent back.
         /// </summary>
         [JsonProperty(PropertyName = "Type2FA")]

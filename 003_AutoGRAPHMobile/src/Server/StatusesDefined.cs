@@ -3,8 +3,6 @@ using Newtonsoft.Json;
 using Xamarin.Forms;
 using System.Net.Http;
 using AutoGRAPHMobile.Classes.Contents;
-using AutoGRAPHMobile.LocalBase;
-using AutoGRAPHMobile.Server.QueryObjects;
 
 namespace AutoGRAPHMobile.Server {
 	/// <summary>

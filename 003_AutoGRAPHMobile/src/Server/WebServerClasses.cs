@@ -7,7 +7,6 @@ using AutoGRAPHMobile.Classes;
 
 using XamarinCustomRenderers;
 using Xamarin.Forms;
-using AutoGRAPHMobile.Resx;
 using AutoGRAPHMobile.Classes.Maps;
 
 namespace AutoGRAPHMobile.Server

@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.SignalR.Client;
 using Xamarin.Forms;
-using AutoGRAPHMobile.Chat;
 
 namespace AutoGRAPHMobile.SignalR {
 	/// <summary>

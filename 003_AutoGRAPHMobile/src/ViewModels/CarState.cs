@@ -1,14 +1,10 @@
 using Newtonsoft.Json;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using AutoGRAPHMobile.ViewModels.Stats;
-using AutoGRAPHMobile.LocalBase;
 using AutoGRAPHMobile.Classes.Contents;
 using AutoGRAPHMobile.Server;
 using AutoGRAPHMobile.Dependency;
-using AutoGRAPHMobile.Localization;
 using System.Net.Http;
-using AutoGRAPHMobile.Server.QueryObjects;
 
 namespace AutoGRAPHMobile.ViewModels {
 	/// <summary>

@@ -2,6 +2,7 @@ using AutoGRAPHMobile.Classes;
 using AutoGRAPHMobile.Classes.Contents;
 using AutoGRAPHMobile.Resources;
 using AutoGRAPHMobile.Server;
+using DataTemplateSelectors = AutoGRAPHMobile.Classes.DataTemplateSelectors;
 using System;
 using Xamarin.Forms;
 

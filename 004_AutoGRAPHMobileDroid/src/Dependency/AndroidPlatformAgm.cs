@@ -11,9 +11,9 @@ namespace AutoGRAPHMobile.Droid.Dependency
 	{
 		#region Implementation IBasePlatformAgm
 
-		public MarketType MarketType => MarketType.Google;
+		public MarketType MarketType => MarketType.GOOGLE_PLAY;
 
-		public PushServerType PushServerType => PushServerType.Firebase;
+		public PushServerType PushServerType => PushServerType.FCM;
 
 		public string LogConfigPath => "Logs.Ag.NLogDroid.config";
 

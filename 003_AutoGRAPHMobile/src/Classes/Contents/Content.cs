@@ -1,6 +1,5 @@
 using System.IO.Compression;
 using System.Net.Http;
-using AutoGRAPHMobile.LocalBase;
 using Newtonsoft.Json;
 
 namespace AutoGRAPHMobile.Classes.Contents {

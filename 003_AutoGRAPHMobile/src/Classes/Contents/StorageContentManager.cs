@@ -280,7 +280,7 @@ namespace AutoGRAPHMobile.Classes.Contents
         {
             var filesPath = Directory.GetFiles(folderPath);
 
-            if (typeZip == TypeZipLoadFiles.CONTENTS)
+            if (typeZip == TypeZipLoadFiles.CAR_ZIP)
             {
                 for (int i = 0; i < filesPath.Length; i++)
                 {

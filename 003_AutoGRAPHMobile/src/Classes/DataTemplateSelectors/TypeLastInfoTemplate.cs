@@ -3,7 +3,6 @@ using Xamarin.Essentials;
 using AutoGRAPHMobile.MyElements;
 using AutoGRAPHMobile.Server;
 using AutoGRAPHMobile.Classes;
-using AutoGRAPHMobile.LocalBase;
 
 namespace AutoGRAPHMobile.Classes.DataTemplateSelectors {
 	/// <summary>
@@ -12,6 +11,9 @@ namespace AutoGRAPHMobile.Classes.DataTemplateSelectors {
 	enum TypeLastInfoTemplate {
 		CELL,
 		HEADER,
-		ONLY_IMAGE
+		ONLY_IMAGE,
+		LIST_ONROW,
+		LIST,
+		CONV
 	}
 }

@@ -5,8 +5,6 @@ using Newtonsoft.Json.Linq;
 using System.Net.Http;
 using System.Runtime.Serialization.Json;
 using Newtonsoft.Json;
-using AutoGRAPHMobile.LocalBase;
-using AutoGRAPHMobile.ModelsView;
 
 namespace AutoGRAPHMobile.Classes.Maps {
 	/// <summary>

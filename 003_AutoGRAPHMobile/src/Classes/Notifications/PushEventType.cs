@@ -1,4 +1,3 @@
-using AutoGRAPHMobile.Chat;
 using AutoGRAPHMobile.ViewModels;
 
 namespace AutoGRAPHMobile.Classes.Notifications {

@@ -23,7 +23,7 @@ namespace AutoGRAPHMobile.Classes.Notifications
                 App.LoggingService.Info(notificationParam.ToString());
 
                 // Message received
-                if (notificationParam.PushEventType == PushEventType.Receive)
+                if (notificationParam.PushEventType == PushEventType.ReceivedMessage)
                 {
                     // A fresh live notice drops any stored start-up notices, so they are never
                     // shown.

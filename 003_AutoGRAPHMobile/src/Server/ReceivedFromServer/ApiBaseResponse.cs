@@ -1,5 +1,3 @@
-using AutoGRAPHMobile.ViewModels.Views.Reports;
-using AutoGRAPHMobile.Models;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -1,0 +1,7 @@
+namespace XamarinLibrary.Dependency
+{
+    public interface ICheckMainThread
+    {
+        bool IsUIThread();
+    }
+}
