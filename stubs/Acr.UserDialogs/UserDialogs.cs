@@ -18,11 +18,12 @@ namespace Acr.UserDialogs
 
     internal sealed class UserDialogsImpl : IUserDialogs
     {
-        /// <summary>Shown on the UI thread; longer than 2 s counts as a long toast.</summary>
+        /// <summary>Shown on the UI thread (at once when called there); longer than 2 s counts as a long toast.</summary>
         public IDisposable Toast(string message, TimeSpan? dismissTimer = null)
         {
             var length = dismissTimer > TimeSpan.FromSeconds(2) ? Android.Widget.ToastLength.Long : Android.Widget.ToastLength.Short;
-            Headless.Post(() => Android.Widget.Toast.MakeText(Headless.CurrentActivity ?? Android.App.Application.Context, message, length).Show());
+            Action show = () => Android.Widget.Toast.MakeText(Headless.CurrentActivity ?? Android.App.Application.Context, message, length).Show();
+            if (Headless.IsUiThread) show(); else Headless.Post(show);
             return new Done();
         }
 

@@ -103,7 +103,7 @@ namespace Android.Gms.Auth.Api.Phone
     }
 
     /// <summary>The consent screen's intent (carried in EXTRA_CONSENT_INTENT); it holds the SMS the user may allow.</summary>
-    internal sealed class SmsConsentIntent : Intent
+    internal sealed partial class SmsConsentIntent : Intent
     {
         internal SmsConsentIntent(string sender, string message) : base("com.google.android.gms.auth.api.phone.ACTION_USER_CONSENT")
         {

@@ -78,7 +78,7 @@ namespace Xamarin.Forms.Platform.Android
         /// HttpClient.DefaultProxy: requests for a mapped host go to a local forwarder that connects to the target and
         /// relays the bytes unchanged (absolute-form requests, and CONNECT tunnels as WebSockets use); others go direct.
         /// </summary>
-        private sealed class HostMapProxy : IWebProxy
+        private sealed partial class HostMapProxy : IWebProxy
         {
             public readonly ConcurrentDictionary<string, string> Map = new ConcurrentDictionary<string, string>();
             private Uri _forwarder;
@@ -223,6 +223,9 @@ namespace Xamarin.Forms.Platform.Android
         private static AApp.Activity _current;
         public static AApp.Activity CurrentActivity => _current;
 
+        /// <summary>The current activity's toolbar: its Menu holds what page renderers inflated (e.g. a SearchView to Type into).</summary>
+        public static global::AndroidX.AppCompat.Widget.Toolbar Toolbar => Run(() => _current?.Views.OfType<global::AndroidX.AppCompat.Widget.Toolbar>().FirstOrDefault());
+
         /// <summary>
         /// Starts the app as the launcher does: creates the manifest's MAIN/LAUNCHER activity, sets its Intent and runs
         /// OnCreate, OnStart and OnResume on the UI thread. On the first launch of an install the manifest's
@@ -237,6 +240,12 @@ namespace Xamarin.Forms.Platform.Android
             var firstLaunch = !File.Exists(FcmTokenPath);
             Run(() =>
             {
+                // Launched again: the earlier activity is gone (as after the app was closed), with its receivers.
+                if (_current != null)
+                {
+                    _current.Finish();
+                    lock (_receivers) _receivers.RemoveAll(r => r.Context == _current);
+                }
                 var intent = launchIntent ?? new AContent.Intent(AContent.Intent.ActionMain).AddCategory(AContent.Intent.CategoryLauncher).SetPackage(m.Package);
                 intent.Component ??= activityType;
                 var activity = (AApp.Activity)Activator.CreateInstance(activityType);
@@ -284,6 +293,13 @@ namespace Xamarin.Forms.Platform.Android
             });
             HeadlessScreen.Relayout();
         });
+
+        /// <summary>The user turns location on or off: GpsEnabled, then the PROVIDERS_CHANGED broadcast.</summary>
+        public static void SetGpsEnabled(bool enabled)
+        {
+            GpsEnabled = enabled;
+            Broadcast(new AContent.Intent("android.location.PROVIDERS_CHANGED"));
+        }
 
         private static readonly object _smsLock = new object();
         private static bool _smsConsentArmed;
@@ -458,7 +474,7 @@ namespace Xamarin.Forms.Platform.Android
     }
 
     /// <summary>An open alert ("alert"), action sheet ("actionsheet") or prompt ("prompt").</summary>
-    public class HeadlessDialog
+    public partial class HeadlessDialog
     {
         public string Kind, Title, Message;
         public string[] Buttons;
@@ -486,7 +502,7 @@ namespace Xamarin.Forms.Platform.Android
         public override string ToString() => $"{Kind} '{Title}' '{Message}' [{string.Join(" | ", Buttons)}]";
     }
 
-    public class HeadlessWebPage
+    public partial class HeadlessWebPage
     {
         public string Url;
         public string Html;
@@ -495,7 +511,7 @@ namespace Xamarin.Forms.Platform.Android
     }
 
     /// <summary>The UI thread: one loop with its own SynchronizationContext; what an item throws is printed and kept.</summary>
-    internal sealed class UiLoop : SynchronizationContext
+    internal sealed partial class UiLoop : SynchronizationContext
     {
         private readonly BlockingCollection<(SendOrPostCallback, object)> _queue = new BlockingCollection<(SendOrPostCallback, object)>();
         public Thread Thread { get; }
@@ -522,7 +538,7 @@ namespace Xamarin.Forms.Platform.Android
     }
 
     /// <summary>AndroidManifest.xml: package, versionName/Code, the MAIN/LAUNCHER activity and the MESSAGING_EVENT service.</summary>
-    internal sealed class Manifest
+    internal sealed partial class Manifest
     {
         public string Path, Package, VersionName, LauncherActivity, MessagingService;
         public long VersionCode;
@@ -557,7 +573,7 @@ namespace Xamarin.Forms.Platform.Android
     /// named Resource in the loaded assemblies; the files are &lt;AppDir&gt;/Resources/&lt;menu|layout&gt;/&lt;name&gt;.xml.
     /// The same name may have different values in different Resource classes: lookups go by name.
     /// </summary>
-    internal sealed class ResourceMap
+    internal sealed partial class ResourceMap
     {
         private int _assemblyCount = -1;
         private readonly Dictionary<(string, int), HashSet<string>> _names = new Dictionary<(string, int), HashSet<string>>();

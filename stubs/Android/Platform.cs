@@ -33,6 +33,8 @@ namespace Xamarin.Forms
             Device.SetFlowDirection(FlowDirection.LeftToRight);
             DependencyService.Register<ISystemResourcesProvider, HeadlessSystemResources>();
             HeadlessDialogs.Subscribe();
+            // The phone's runtime carries the legacy code pages (the icon zips name entries in CP866).
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
             IsInitialized = true;
         }
     }
@@ -116,7 +118,7 @@ namespace Xamarin.Forms.Platform.Android
         public Type RendererType { get; }
     }
 
-    internal sealed class HeadlessPlatformServices : IPlatformServices
+    internal sealed partial class HeadlessPlatformServices : IPlatformServices
     {
         private static readonly System.Net.Http.HttpClient Http = new System.Net.Http.HttpClient();
 
@@ -170,7 +172,7 @@ namespace Xamarin.Forms.Platform.Android
     }
 
     /// <summary>Animation frames every 16 ms on the UI thread.</summary>
-    internal sealed class HeadlessTicker : Ticker
+    internal sealed partial class HeadlessTicker : Ticker
     {
         private Timer _timer;
         private int _pending;
@@ -185,7 +187,7 @@ namespace Xamarin.Forms.Platform.Android
     }
 
     /// <summary>A phone of 360x640 dp or a tablet of 800x1280 dp at density 1, turned by Headless.Rotate.</summary>
-    internal sealed class HeadlessDeviceInfo : DeviceInfo
+    internal sealed partial class HeadlessDeviceInfo : DeviceInfo
     {
         public HeadlessDeviceInfo() { Update(); }
         public override Size PixelScreenSize => ScaledScreenSize;
@@ -202,7 +204,7 @@ namespace Xamarin.Forms.Platform.Android
     }
 
     /// <summary>The Device.Styles the platform supplies.</summary>
-    internal sealed class HeadlessSystemResources : ISystemResourcesProvider
+    internal sealed partial class HeadlessSystemResources : ISystemResourcesProvider
     {
         public IResourceDictionary GetSystemResources()
         {
@@ -218,7 +220,7 @@ namespace Xamarin.Forms.Platform.Android
         }
     }
 
-    internal sealed class HeadlessStore : IIsolatedStorageFile
+    internal sealed partial class HeadlessStore : IIsolatedStorageFile
     {
         private readonly string _root;
         public HeadlessStore(string root) { _root = root; Directory.CreateDirectory(root); }
@@ -232,7 +234,7 @@ namespace Xamarin.Forms.Platform.Android
     }
 
     /// <summary>Alerts, action sheets and prompts of any page wait in Headless.Dialogs until answered.</summary>
-    internal static class HeadlessDialogs
+    internal static partial class HeadlessDialogs
     {
         private static readonly object Subscriber = new object();
 
@@ -262,7 +264,7 @@ namespace Xamarin.Forms.Platform.Android
     }
 
     /// <summary>WebViews: the URL is fetched (through the host map) and its HTML kept; scripts are recorded.</summary>
-    internal static class HeadlessWebViews
+    internal static partial class HeadlessWebViews
     {
         private static readonly ConditionalWeakTable<WebView, HeadlessWebPage> Pages = new ConditionalWeakTable<WebView, HeadlessWebPage>();
         private static readonly System.Net.Http.HttpClient Http = new System.Net.Http.HttpClient();
@@ -282,7 +284,7 @@ namespace Xamarin.Forms.Platform.Android
 
         private static void Load(WebView view) => view.Source?.Load(new Loader(view, PageOf(view)));
 
-        private sealed class Loader : IWebViewDelegate
+        private sealed partial class Loader : IWebViewDelegate
         {
             private readonly WebView _view;
             private readonly HeadlessWebPage _page;
@@ -294,7 +296,12 @@ namespace Xamarin.Forms.Platform.Android
                 _page.Url = baseUrl ?? "about:blank";
                 _page.Html = html;
                 _page.Scripts.Clear();
-                _view.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, _view.Source, _page.Url, WebNavigationResult.Success));
+                var generation = _page.Generation;
+                var url = _page.Url;
+                Headless.Post(() =>
+                {
+                    if (generation == _page.Generation) _view.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, _view.Source, url, WebNavigationResult.Success));
+                });
             }
 
             public void LoadUrl(string url)
@@ -332,7 +339,7 @@ namespace Xamarin.Forms.Platform.Android
     /// The screen: which pages are shown (top modal or MainPage, then NavigationPage/TabbedPage current page,
     /// FlyoutPage flyout and detail), their Appearing/Disappearing, layout at the screen size and page renderers.
     /// </summary>
-    internal static class HeadlessScreen
+    internal static partial class HeadlessScreen
     {
         private static Application _app;
         private static AApp.Activity _activity;
@@ -376,7 +383,17 @@ namespace Xamarin.Forms.Platform.Android
         private static void OnRemoved(object sender, ElementEventArgs e) => Schedule();
         private static void OnChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == "MainPage" || e.PropertyName == "CurrentPage" || e.PropertyName == "Detail" || e.PropertyName == "Flyout") Schedule();
+            if (e.PropertyName == "MainPage" || e.PropertyName == "CurrentPage" || e.PropertyName == "Detail" || e.PropertyName == "Flyout")
+            {
+                if (e.PropertyName == "MainPage") HookTree(_app?.MainPage);
+                Schedule();
+            }
+        }
+        private static void HookTree(Element root)
+        {
+            if (root == null) return;
+            Hook(root);
+            foreach (var d in root.Descendants()) Hook(d);
         }
         private static void OnModalPushing(object sender, ModalPushingEventArgs e) { Hook(e.Modal); foreach (var d in e.Modal.Descendants()) Hook(d); Schedule(); }
         private static void OnModalPopped(object sender, ModalPoppedEventArgs e) => Schedule();
@@ -427,6 +444,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             _updatePosted = false;
             var now = Visible();
+            foreach (var p in now) HookTree(p);
             var gone = _shown.Where(p => !now.Contains(p)).ToList();
             var added = now.Where(p => !_shown.Contains(p)).ToList();
             _shown = now;
@@ -434,6 +452,10 @@ namespace Xamarin.Forms.Platform.Android
             var tree = new HashSet<Page>(_app == null ? Enumerable.Empty<Page>() : _app.NavigationProxy.ModalStack.Append(_app.MainPage).Where(p => p != null)
                 .SelectMany(p => System.Linq.Enumerable.Prepend(p.Descendants().OfType<Page>(), p)));
             foreach (var p in Renderers.Keys.Where(p => !tree.Contains(p)).ToList()) DropRenderer(p);
+            // As the Forms platform rebuilds the toolbar menu for the new page, what renderers inflated goes.
+            if (added.Count > 0 || gone.Count > 0)
+                foreach (var toolbar in _activity?.Views.OfType<global::AndroidX.AppCompat.Widget.Toolbar>() ?? Enumerable.Empty<global::AndroidX.AppCompat.Widget.Toolbar>())
+                    toolbar.Menu.Clear();
             foreach (var p in added) Safe(() => EnsureRenderer(p));
             Relayout();
             foreach (var p in added) Safe(p.SendAppearing);
