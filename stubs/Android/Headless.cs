@@ -24,10 +24,10 @@ namespace Xamarin.Forms.Platform.Android
         public static bool IsTablet;
         public static string AppDir = AppContext.BaseDirectory;
         private static string _dataDir, _externalStorageDir, _deviceId;
-        /// <summary>The app's files folder (Context.FilesDir); default ~/.local/share/HeadlessAndroid/data/data/&lt;package&gt;/files.</summary>
+        /// <summary>The app's files folder (Context.FilesDir); default /data/data/&lt;package&gt;/files, as on a phone.</summary>
         public static string DataDir
         {
-            get => _dataDir ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "HeadlessAndroid", "data", "data", PackageName ?? "app", "files");
+            get => _dataDir ?? Path.Combine("/data/data", PackageName ?? "app", "files");
             set => _dataDir = value;
         }
         /// <summary>Android.OS.Environment.ExternalStorageDirectory (/sdcard); default &lt;DataDir&gt;/../sdcard.</summary>

@@ -113,15 +113,16 @@ namespace StubServer
                     var result = handler(c);
                     state.Log("POST", path, login);
                     h.Response.ContentType = "application/json; charset=utf-8";
-                    await h.Response.WriteAsync(JsonSerializer.Serialize(result, Out));
+                    await h.Response.WriteAsync(Json(result));
                 }
-                catch (ApiError e)
+                catch (Exception e)
                 {
-                    state.Log("POST", path, login, $"-> {e.Status} {e.Message}");
-                    h.Response.StatusCode = e.Status;
-                    h.Response.Headers["X-Error"] = e.Message;
+                    int status = e is ApiError a ? a.Status : 500;
+                    state.Log("POST", path, login, $"-> {status} {e.Message}");
+                    h.Response.StatusCode = status;
+                    h.Response.Headers["X-Error"] = e.Message.Replace('\r', ' ').Replace('\n', ' ');
                     h.Response.ContentType = "application/json; charset=utf-8";
-                    await h.Response.WriteAsync(JsonSerializer.Serialize(new { ok = false, msg = e.Message }, Out));
+                    await h.Response.WriteAsync(Json(new { ok = false, msg = e.Message }));
                 }
             });
         }
@@ -138,13 +139,14 @@ namespace StubServer
                 h.Response.ContentType = "text/html; charset=utf-8";
                 await h.Response.WriteAsync(html);
             }
-            catch (ApiError e)
+            catch (Exception e)
             {
-                state.Log("GET", path, c.Account?.Login, $"-> {e.Status} {e.Message}");
-                h.Response.StatusCode = e.Status;
-                h.Response.Headers["X-Error"] = e.Message;
+                int status = e is ApiError a ? a.Status : 500;
+                state.Log("GET", path, c.Account?.Login, $"-> {status} {e.Message}");
+                h.Response.StatusCode = status;
+                h.Response.Headers["X-Error"] = e.Message.Replace('\r', ' ').Replace('\n', ' ');
                 h.Response.ContentType = "text/html; charset=utf-8";
-                await h.Response.WriteAsync($"<!DOCTYPE html><html><body><h1>Error {e.Status}</h1><p>{System.Net.WebUtility.HtmlEncode(e.Message)}</p></body></html>");
+                await h.Response.WriteAsync($"<!DOCTYPE html><html><body><h1>Error {status}</h1><p>{System.Net.WebUtility.HtmlEncode(e.Message)}</p></body></html>");
             }
         }
 
@@ -163,7 +165,8 @@ namespace StubServer
         }
 
         Org OrgOf(Call c, long id) => VisibleOrgs(c).FirstOrDefault(o => o.ID == id)
-            ?? throw new ApiError(403, $"Organisation {id} is not available to {c.Account.Login}");
+            ?? throw new ApiError(403, c.Account.Orgs.Contains((int)id) ? $"Organisation {id} does not match AG-OrgId {c.OrgHeader}"
+                : $"Organisation {id} is not available to {c.Account.Login}");
 
         Group GroupOf(Call c, long id) => VisibleOrgs(c).Select(o => FleetData.FindGroup(o, id)).FirstOrDefault(g => g != null)
             ?? throw new ApiError(404, $"Group {id} not found");
@@ -368,40 +371,28 @@ namespace StubServer
 
         // ---- reports, virtual trees ----
 
+        /// <summary>One row per vehicle (ids, else id): the summary row of the report's stage table over the period.</summary>
         object GetReport(Call c)
         {
             var b = c.Body;
             var from = c.Utc(b.Str("sd"), "sd");
             var to = c.Utc(b.Str("ed"), "ed").AddMinutes(1);
             var ids = (b.Str("ids") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
-                .Select(s => long.TryParse(s, out var x) ? x : 0).Where(x => x > 0).ToList();
-            if (ids.Count == 0) ids.Add(b.Long("id"));
-            var cars = ids.Select(id => CarOf(c, id)).ToList();
+                .Select(x => long.TryParse(x, out var id) ? id : 0).Where(id => id > 0).DefaultIfEmpty(b.Long("id"));
             var report = b.Str("reportID") ?? "trips";
-            var format = data.ReportFormats.ValueKind == JsonValueKind.Array
-                ? data.ReportFormats.EnumerateArray().Where(f => f.GetProperty("ID").GetInt32() == b.Int("format")).Select(f => f.GetProperty("Name").GetString()).FirstOrDefault()
-                : null;
-            string[] names;
-            Func<Stages, string[]> row;
-            switch (report)
-            {
-                case "trips":
-                    names = new[] { "Vehicle", "Trips", "Distance, km", "Moving time" };
-                    row = s => { var t = s.Trips(); return new[] { t.Count.ToString(), Invariant($"{t.Sum(s.Distance):0.0}"), Stages.Dur(t.Aggregate(TimeSpan.Zero, (a, x) => a + s.Duration(x))) }; };
-                    break;
-                case "stops":
-                    names = new[] { "Vehicle", "Stops", "Stopped time" };
-                    row = s => { var t = s.Stops(); return new[] { t.Count.ToString(), Stages.Dur(t.Aggregate(TimeSpan.Zero, (a, x) => a + s.Duration(x))) }; };
-                    break;
-                case "fuel": case "refuels": case "drains":
-                    names = new[] { "Vehicle", "Refuelled", "Drained" };
-                    row = s => new[] { s.FuelSummary(true), s.FuelSummary(false) };
-                    break;
-                default:
-                    return new { ok = false, msg = $"Unknown report '{report}'" };
-            }
-            var items = cars.Select(v => new { Name = v.Name, Values = new[] { v.Name }.Concat(row(new Stages(data, c, FleetData.Range(v, from, to, c.Now), to - from))).ToArray() }).ToList();
-            return new { ok = true, msg = "", Name = report, Format = format, Names = names, Items = items };
+            string kind = report == "fuel" ? "refuels" : report;
+            if (!new[] { "trips", "stops", "geofences", "refuels", "drains", "ignition" }.Contains(kind))
+                return new { ok = false, msg = $"Unknown report '{report}'" };
+            string[] names = null;
+            var items = ids.Select(id => CarOf(c, id)).Select(v => {
+                var t = new Stages(data, c, FleetData.Range(v, from, to, c.Now), to - from).Table(kind, report);
+                names = t.Names;
+                var sum = t.Items.Count == 0 ? t.Names.Select(_ => "-").ToArray() : t.Items[^1].Values;
+                return new { Name = v.Name, Values = new[] { v.Name }.Concat(sum).ToArray() };
+            }).ToList();
+            var format = data.ReportFormats.ValueKind != JsonValueKind.Array ? null : data.ReportFormats.EnumerateArray()
+                .Where(f => f.GetProperty("ID").GetInt32() == b.Int("format")).Select(f => f.GetProperty("Name").GetString()).FirstOrDefault();
+            return new { ok = true, msg = "", Name = report, Format = format, Names = new[] { "Vehicle" }.Concat(names ?? new string[0]), Items = items };
         }
 
         object GetVirtualTrees(Call c)

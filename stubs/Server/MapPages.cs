@@ -66,7 +66,8 @@ namespace StubServer
             body.Append($"<p id=\"period\">{H(v.Name)} ({H(v.VRN)}), {LocalText(c, from)} – {LocalText(c, to.AddMinutes(-1))}: ");
             body.Append(pts.Count == 0 ? "no points in this period</p>" :
                 Invariant($"{pts.Count} points, {trips.Count} trips, {km:0.0} km, max {pts.Max(x => x.Speed):0} km/h</p>"));
-            string SpanText(Span s) => $"{LocalText(c, pts[s.S].T)} – {LocalText(c, pts[s.E].T)} ({Stages.Dur(st.Duration(s))}) {H(data.AddressText(pts[s.S]))}";
+            string When(DateTime t) => to - from <= TimeSpan.FromDays(1.01) ? c.Local(t).ToString("HH:mm", CultureInfo.InvariantCulture) : LocalText(c, t);
+            string SpanText(Span s) => $"{When(pts[s.S].T)} – {When(pts[s.E].T)} ({Stages.Dur(st.Duration(s))}) {H(data.AddressText(pts[s.S]))}";
             object SpanOut(Span s, string text) => new { lat = pts[s.S].Lat, lng = pts[s.S].Lng, from = Ms(pts[s.S].T), to = Ms(pts[s.E].T), text };
             var stops = st.Stops();
             body.Append("<h2>Stops</h2><ol id=\"stops\">" + string.Concat(stops.Select(s => $"<li>{SpanText(s)}</li>")) + "</ol>");

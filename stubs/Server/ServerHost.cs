@@ -90,25 +90,14 @@ namespace StubServer
         public string Code { get; set; }
         /// <summary>SMS: the whole SMS text, whose first line is the code. Push: the BodyPush (the code).</summary>
         public string Text { get; set; }
-        /// <summary>Push only: TitlePush.</summary>
+        /// <summary>Push only: the TitlePush.</summary>
         public string Title { get; set; }
         public DateTime Sent { get; set; }
     }
 
-    class Session
-    {
-        public string Token, Locale;
-        public AccountData Account;
-        public int UtcOffset;
-    }
+    class Session { public string Token, Locale; public AccountData Account; public int UtcOffset; }
 
-    class Pending2FA
-    {
-        public string Token, Code;
-        public AccountData Account;
-        public int Attempts;
-        public DateTime Expires;
-    }
+    class Pending2FA { public string Token, Code; public AccountData Account; public int Attempts; public DateTime Expires; }
 
     public sealed class ServerState
     {

@@ -34,7 +34,15 @@ namespace StubServer
         {
             public string Name;
             public string[] Names, OptionalNames;
-            public List<object> Items = new List<object>();
+            public List<StageRow> Items = new List<StageRow>();
+        }
+
+        public class StageRow
+        {
+            public int Index, Status, definedBy;
+            public string Icon, IconColor;
+            public string[] Values, OptionalValues;
+            public object FirstLocation, LastLocation;
         }
 
         // ---- analysis ----
@@ -149,8 +157,8 @@ namespace StubServer
 
         static object Loc(Pt x, double km) => new { ID = 0, Distance = Math.Round(km, 2), Lat = x.Lat, Lng = x.Lng, DT = x.T };
 
-        object Row(int index, int status, string icon, int definedBy, string color, string[] values, string[] optional, Span s, double km) => new {
-            Index = index, Status = status, Icon = icon, IconColor = color, definedBy, Values = values, OptionalValues = optional,
+        StageRow Row(int index, int status, string icon, int definedBy, string color, string[] values, string[] optional, Span s, double km) => new StageRow {
+            Index = index, Status = status, Icon = icon, IconColor = color, definedBy = definedBy, Values = values, OptionalValues = optional,
             FirstLocation = s == null ? null : Loc(p[s.S], 0), LastLocation = s == null ? null : Loc(p[s.E], km)
         };
 
@@ -161,7 +169,7 @@ namespace StubServer
         public TableData Table(string kind, string name, string icon = null)
         {
             var t = new TableData { Name = name };
-            var rows = new List<object>();
+            var rows = new List<StageRow>();
             switch (kind)
             {
                 case "trips":
