@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms.Platform.Android;
 using DeviceStandIn;
 using StubServer;
 using Xunit;
@@ -45,10 +48,13 @@ namespace AutoGRAPHMobile.Tests
 
         public static string DataRoot => Environment.GetEnvironmentVariable("PHONE_DATA_DIR") ?? PackageData;
 
-        /// <summary>Leaves the main page through the menu's exit, as a user signs out.</summary>
+        /// <summary>Closes what is open on top (alerts, popups) and leaves the main page through the menu, as a user signs out.</summary>
         public void SignOut()
         {
-            if (Phone.Screen().Contains("≡"))
+            Headless.Run(() => { foreach (var dialog in Headless.Dialogs.ToList()) dialog.Cancel(); });
+            while (Headless.Run(() => PopupNavigation.Instance.PopupStack.Count > 0))
+                Phone.Back();
+            if (Headless.Run(() => Xamarin.Forms.Application.Current?.MainPage is Xamarin.Forms.FlyoutPage))
             {
                 Phone.Menu();
                 Phone.Tap("SIGN OUT");
@@ -63,6 +69,49 @@ namespace AutoGRAPHMobile.Tests
             Phone.Type("Password", password);
             Phone.Type("Server address", Server.Url);
             Phone.Tap("LOG IN");
+        }
+
+        /// <summary>A fresh install signed in with DEMO, on the first organisation's car list; then taps these rows in turn.</summary>
+        public Phone LaunchDemo(params string[] taps)
+        {
+            var phone = Launch();
+            phone.Tap("DEMO");
+            Assert.True(phone.WaitFor("Northern Logistics", Wait), phone.Screen());
+            foreach (var text in taps)
+                phone.Tap(text);
+            return phone;
+        }
+
+        /// <summary>
+        /// Back to a one-day interval through the menu: the chosen mode also lives in the app's memory, which a
+        /// reinstall inside this one process does not clear.
+        /// </summary>
+        public void BackToOneDay()
+        {
+            for (int i = 0; i < 9 && Headless.Run(() => PopupNavigation.Instance.PopupStack.Count > 0
+                || (Xamarin.Forms.Application.Current?.MainPage as Xamarin.Forms.FlyoutPage)?.Detail.Navigation.NavigationStack.Count > 1); i++)
+                Phone.Back();
+            if (!Headless.Run(() => Xamarin.Forms.Application.Current?.MainPage is Xamarin.Forms.FlyoutPage))
+                return;
+            Phone.Menu();
+            if (Phone.Screen().Contains("One day (off)"))
+                Phone.Tap("One day");
+            Phone.Back();
+        }
+
+        /// <summary>How many requests the server has answered on this path ("/ApiMobile/Find").</summary>
+        public int Requests(string path) => Server.State.Requests.Count(r => r.Split(' ')[1] == path);
+
+        /// <summary>Polls a condition on the server's or the phone's state for up to Wait.</summary>
+        public static bool Eventually(Func<bool> condition)
+        {
+            var end = DateTime.UtcNow + Wait;
+            while (!condition())
+            {
+                if (DateTime.UtcNow > end) return false;
+                System.Threading.Thread.Sleep(100);
+            }
+            return true;
         }
 
         public void Dispose() => Server.StopAsync().Wait();

@@ -237,6 +237,8 @@ namespace Xamarin.Forms.Platform.Android
             if (!m.Exists) throw new FileNotFoundException("No AndroidManifest.xml in AppDir", m.Path);
             var activityType = FindAppType(m.LauncherActivity) ?? throw new InvalidOperationException("Launcher activity not found: " + m.LauncherActivity);
             Directory.CreateDirectory(DataDir);
+            // As Xamarin.Android's runtime does at start: HOME is the app's files folder.
+            Environment.SetEnvironmentVariable("HOME", DataDir);
             var firstLaunch = !File.Exists(FcmTokenPath);
             Run(() =>
             {

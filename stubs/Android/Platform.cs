@@ -412,6 +412,14 @@ namespace Xamarin.Forms.Platform.Android
                 nav.PoppedToRoot += (s, e) => Schedule();
             }
             if (element is WebView web) HeadlessWebViews.Attach(web);
+            // As the drawer does: the back key closes an open (not split) flyout.
+            if (element is FlyoutPage flyout)
+                ((IFlyoutPageController)flyout).BackButtonPressed += (s, e) =>
+                {
+                    if (!flyout.IsPresented || ((IFlyoutPageController)flyout).ShouldShowSplitMode) return;
+                    flyout.IsPresented = false;
+                    e.Handled = true;
+                };
         }
 
         private static void Schedule()

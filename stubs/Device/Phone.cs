@@ -11,6 +11,7 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using Android.Content;
+using Android.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using XamarinCustomRenderers;
@@ -56,8 +57,8 @@ namespace DeviceStandIn
             Headless.IsTablet = options.Tablet;
             if (options.DataDir != null)
             {
-                Directory.CreateDirectory(options.DataDir);
-                Headless.DataDir = options.DataDir;
+                Headless.DataDir = Path.GetFullPath(options.DataDir);
+                Directory.CreateDirectory(Headless.DataDir);
             }
             foreach (var host in options.Hosts)
                 Headless.MapHost(host.Key, host.Value);
@@ -77,7 +78,14 @@ namespace DeviceStandIn
                 intent = new Intent(Intent.ActionMain).AddCategory(Intent.CategoryLauncher)
                     .PutExtras(Headless.PushBundle(options.NotificationTitle, options.NotificationBody));
             }
+            // Held in landscape or portrait (a tablet shows its list beside the map in landscape).
+            var rotation = options.Landscape ?? options.Tablet ? SurfaceOrientation.Rotation90 : SurfaceOrientation.Rotation0;
+            if (Headless.CurrentActivity != null && Headless.Rotation != rotation)
+                Headless.Rotate(rotation);
             Headless.Launch(intent);
+            // Forms can only be turned once started (Device.Info).
+            if (Headless.Rotation != rotation)
+                Headless.Rotate(rotation);
             Settle();
         }
 
@@ -161,10 +169,14 @@ namespace DeviceStandIn
             }
         }
 
+        /// <summary>A date or time as typed: in the picker's format, the phone's, or a common one (13.12.2026, 2026-12-13, 10:30).</summary>
         private static DateTime ParseDate(string text, string format)
         {
-            if (!string.IsNullOrEmpty(format) && format.Length > 1 &&
-                DateTime.TryParseExact(text, format, CultureInfo.CurrentCulture, DateTimeStyles.None, out var exact))
+            text = (text ?? "").Trim();
+            var formats = new List<string> { "dd.MM.yyyy", "d.M.yyyy", "yyyy-MM-dd", "dd.MM.yyyy HH:mm", "yyyy-MM-dd HH:mm", "HH:mm", "H:mm" };
+            if (!string.IsNullOrEmpty(format) && format.Length > 1)
+                formats.Insert(0, format);
+            if (DateTime.TryParseExact(text, formats.ToArray(), CultureInfo.CurrentCulture, DateTimeStyles.None, out var exact))
                 return exact;
             if (DateTime.TryParse(text, CultureInfo.CurrentCulture, DateTimeStyles.None, out var local))
                 return local;

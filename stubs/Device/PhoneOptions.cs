@@ -14,7 +14,14 @@ namespace DeviceStandIn
         /// <summary>Start as a tablet (Device.Idiom Tablet: list in the flyout, map in the detail).</summary>
         public bool Tablet { get; set; }
 
-        /// <summary>The app's data folder (settings, push token); null keeps the stand-in's default.</summary>
+        /// <summary>Held in landscape; null: a tablet in landscape, a phone in portrait.</summary>
+        public bool? Landscape { get; set; }
+
+        /// <summary>
+        /// The app's files folder (Context.FilesDir: settings). Its parent is the app's own folder (/data/data/&lt;package&gt;:
+        /// the push token in no_backup/, the phone's sdcard/ beside it), so give &lt;fresh folder&gt;/files for a fresh
+        /// install. Null keeps the stand-in's default.
+        /// </summary>
         public string DataDir { get; set; }
 
         /// <summary>Hosts file entries: host name -> "127.0.0.1:port".</summary>

@@ -1,6 +1,6 @@
 // Stands in for the phone in a terminal: starts the app, prints its screen and takes the user's
 // commands from standard input, one a line, printing the screen after each.
-//   dotnet run --project stubs/Device [--tablet] [--host m.demo-server.example=127.0.0.1:5000]
+//   dotnet run --project stubs/Device [--tablet] [--landscape|--portrait] [--host m.demo-server.example=127.0.0.1:5000]
 //       [--data <dir>] [--gps lat,lng] [--package <installed app>] [--notification "<title> | <body>"]
 using System;
 using System.Globalization;
@@ -24,7 +24,7 @@ namespace DeviceStandIn
             catch (Exception e)
             {
                 Console.Error.WriteLine(e.Message);
-                Console.Error.WriteLine("usage: Device [--tablet] [--host host=127.0.0.1:port]... [--data dir] [--gps lat,lng] [--package name]... [--notification \"title | body\"]");
+                Console.Error.WriteLine("usage: Device [--tablet] [--landscape|--portrait] [--host host=127.0.0.1:port]... [--data dir] [--gps lat,lng] [--package name]... [--notification \"title | body\"]");
                 return 2;
             }
 
@@ -156,6 +156,12 @@ namespace DeviceStandIn
                     case "--tablet":
                         options.Tablet = true;
                         break;
+                    case "--landscape":
+                        options.Landscape = true;
+                        break;
+                    case "--portrait":
+                        options.Landscape = false;
+                        break;
                     case "--host":
                     {
                         var map = Value().Split('=');
@@ -165,6 +171,7 @@ namespace DeviceStandIn
                         break;
                     }
                     case "--data":
+                        // The app's files folder (as PhoneOptions.DataDir); the push token and sdcard go beside it.
                         options.DataDir = Value();
                         break;
                     case "--gps":

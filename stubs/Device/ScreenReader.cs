@@ -103,7 +103,7 @@ namespace DeviceStandIn
                 case null:
                     return;
                 case FlyoutPage flyout:
-                    if (Device.Idiom == TargetIdiom.Tablet)
+                    if (((IFlyoutPageController)flyout).ShouldShowSplitMode)
                     {
                         // Side by side: the list on the left, the map on the right.
                         AddLine(indent, new Part { Text = "-- flyout --" });
@@ -134,13 +134,13 @@ namespace DeviceStandIn
             var line = new Line { Indent = indent };
             if (page.Parent is NavigationPage nav && nav.StackDepth > 1 && nav.CurrentPage == page)
                 line.Prefix = "← ";
-            else if (Device.Idiom != TargetIdiom.Tablet && IsFlyoutDetail(page))
+            else if (IsFlyoutDetail(page))
                 line.Prefix = "≡ ";
 
             var title = page.Title;
             var titleView = page.Parent is NavigationPage ? NavigationPage.GetTitleView(page) : null;
             if (!string.IsNullOrEmpty(title) || titleView == null)
-                line.Parts.Add(new Part { Text = "== " + (string.IsNullOrEmpty(title) ? "(" + page.GetType().Name + ")" : title) + " ==" }.Key(title));
+                line.Parts.Add(new Part { Text = "== " + (string.IsNullOrEmpty(title) ? "(" + page.GetType().Name.Split('`')[0] + ")" : title) + " ==" }.Key(title));
             if (titleView != null)
             {
                 if (string.IsNullOrEmpty(title))
@@ -148,7 +148,9 @@ namespace DeviceStandIn
                 Walk(titleView, indent, line);
             }
 
-            foreach (var item in ToolbarItemsOf(page))
+            // An open search box takes the whole toolbar.
+            var search = _searchShown ? null : SearchBox.Find();
+            foreach (var item in search != null ? Enumerable.Empty<ToolbarItem>() : ToolbarItemsOf(page))
             {
                 var text = item.Text;
                 if (string.IsNullOrEmpty(text))
@@ -163,7 +165,6 @@ namespace DeviceStandIn
             }
 
             // The toolbar's search box, shown once, on the first page of the screen.
-            var search = _searchShown ? null : SearchBox.Find();
             if (search != null)
             {
                 _searchShown = true;
@@ -174,13 +175,14 @@ namespace DeviceStandIn
             _model.Lines.Add(line);
         }
 
+        /// <summary>The detail of a flyout that is not shown beside it: its toolbar has the menu button.</summary>
         private static bool IsFlyoutDetail(Page page)
         {
             Element child = page;
             for (var parent = page.Parent; parent != null; child = parent, parent = parent.Parent)
             {
                 if (parent is FlyoutPage flyout)
-                    return flyout.Detail == child;
+                    return flyout.Detail == child && !((IFlyoutPageController)flyout).ShouldShowSplitMode;
                 if (!(parent is NavigationPage))
                     return false;
             }
@@ -199,7 +201,7 @@ namespace DeviceStandIn
         {
             if (element == null)
                 return;
-            if (element is VisualElement visual && !visual.IsVisible)
+            if (element is VisualElement visual && (!visual.IsVisible || IsOutside(visual)))
                 return;
 
             switch (element)
@@ -281,6 +283,11 @@ namespace DeviceStandIn
             }
 
             var children = element.LogicalChildren.OfType<View>().Where(v => v.IsVisible).ToList();
+            if (element is Grid)
+            {
+                // Top to bottom, left to right, as the grid places them.
+                children = children.OrderBy(Grid.GetRow).ThenBy(Grid.GetColumn).ToList();
+            }
             if (row == null && IsOneLine(element, children))
             {
                 var line = new Line { Indent = indent };
@@ -294,6 +301,15 @@ namespace DeviceStandIn
             }
             foreach (var child in children)
                 Walk(child, indent, row);
+        }
+
+        /// <summary>Laid out wholly beyond the edges of what holds it (a side panel parked off screen).</summary>
+        private static bool IsOutside(VisualElement view)
+        {
+            if (!(view.Parent is VisualElement parent) || parent is Page || view.Width <= 0 || view.Height <= 0 || parent.Width <= 0 || parent.Height <= 0)
+                return false;
+            double x = view.X + view.TranslationX, y = view.Y + view.TranslationY;
+            return x >= parent.Width || x + view.Width <= 0 || y >= parent.Height || y + view.Height <= 0;
         }
 
         /// <summary>A short row of plain things (a label beside its switch, "From" with its date and time pickers) prints as one line.</summary>
@@ -328,7 +344,10 @@ namespace DeviceStandIn
             var name = NameOf(button);
             if (string.IsNullOrEmpty(text))
                 text = name ?? "button";
-            return new Part { Text = "[" + text + "]" + Disabled(button), Element = button }
+            // Checked (a selected tab): it shows its checked picture.
+            var checkedImage = ImageName(button.ImageButtonChecked);
+            var isChecked = checkedImage != null && checkedImage != image && shown == checkedImage;
+            return new Part { Text = "[" + text + "]" + (isChecked ? "*" : "") + Disabled(button), Element = button }
                 .Key(text).Key(image).Key(WithoutExtension(image)).Key(shown).Key(WithoutExtension(shown)).Key(name);
         }
 
@@ -403,13 +422,47 @@ namespace DeviceStandIn
             }
             else
             {
-                for (int i = 0; i < items.Count; i++, rows++)
-                    ReadCell(items[i], indent + 1, Selected(list, items[i]) ? "> " : "- ", new RowContext { List = list, Index = i });
+                var source = list.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+                for (int i = 0; i < source.Count; i++, rows++)
+                {
+                    var cell = CellAt(list, i, source[i]);
+                    ReadCell(cell, indent + 1, Selected(list, cell) ? "> " : "- ", new RowContext { List = list, Index = i });
+                }
+                if (RecycledCells.TryGetValue(list, out var cells) && cells.Count > source.Count)
+                    cells.RemoveRange(source.Count, cells.Count - source.Count);
             }
             if (rows == 0 && !list.IsRefreshing)
                 AddLine(indent + 1, new Part { Text = "(no rows)", Element = list });
             if (list.FooterElement is View footer)
                 Walk(footer, indent, null);
+        }
+
+        /// <summary>Cells of recycling lists, one a row, as the list's renderer keeps them (rebound when the row's item changes).</summary>
+        private static readonly ConditionalWeakTable<ListView, List<(DataTemplate Template, Cell Cell)>> RecycledCells =
+            new ConditionalWeakTable<ListView, List<(DataTemplate Template, Cell Cell)>>();
+
+        /// <summary>
+        /// The cell showing row index. A list that keeps its cells (RetainElement) has them in TemplatedItems; a
+        /// recycling list makes a new one there at each call, so the cell made for a row is kept here and given
+        /// the row's new item when it changes, as the renderer recycles its row views.
+        /// </summary>
+        private static Cell CellAt(ListView list, int index, object item)
+        {
+            if ((list.CachingStrategy & ListViewCachingStrategy.RecycleElement) == 0)
+                return list.TemplatedItems[index];
+            var cells = RecycledCells.GetOrCreateValue(list);
+            var template = list.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, list) : list.ItemTemplate;
+            while (cells.Count <= index)
+                cells.Add((null, null));
+            var (kept, cell) = cells[index];
+            if (cell == null || kept != template)
+            {
+                cell = list.TemplatedItems.CreateContent(index, item);
+                cells[index] = (template, cell);
+            }
+            else if (!ReferenceEquals(cell.BindingContext, item))
+                cell.BindingContext = item;
+            return cell;
         }
 
         private static bool Selected(ListView list, Cell cell) =>
@@ -420,8 +473,6 @@ namespace DeviceStandIn
             if (row != null)
                 return;
             var model = ((ITableViewController)table).Model;
-            if (!string.IsNullOrEmpty(table.Root?.Title))
-                AddLine(indent, new Part { Text = table.Root.Title }.Key(table.Root.Title));
             for (int s = 0; s < model.GetSectionCount(); s++)
             {
                 var title = model.GetSectionTitle(s);
@@ -577,7 +628,7 @@ namespace DeviceStandIn
             switch (source)
             {
                 case FileImageSource file:
-                    return string.IsNullOrEmpty(file.File) ? null : file.File;
+                    return string.IsNullOrEmpty(file.File) ? null : System.IO.Path.GetFileName(file.File);
                 case UriImageSource uri:
                     return uri.Uri?.Segments.LastOrDefault();
                 case FontImageSource font:
@@ -610,6 +661,9 @@ namespace DeviceStandIn
         /// <summary>The x:Name of a view: the field of the page or view that holds it.</summary>
         internal static string NameOf(Element element)
         {
+            // XAML compiled views carry their x:Name as StyleId.
+            if (!string.IsNullOrEmpty(element.StyleId))
+                return element.StyleId;
             for (var owner = element.Parent; owner != null; owner = owner.Parent)
             {
                 foreach (var field in FieldsOf(owner.GetType()))

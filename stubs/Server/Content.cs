@@ -30,7 +30,9 @@ namespace StubServer
             names.AddRange(d.Geofences.Select(g => g.Icon));
             names.AddRange(vehicles.SelectMany(v => All(v.Stages)).Select(s => s.Img));
             var statuses = names.Where(n => !string.IsNullOrEmpty(n)).Distinct().Select(n => (n, Png(ColorOf(n))));
-            return new Dictionary<string, byte[]> { ["icons-cars.zip"] = Zip(cars, stamp), ["icons-statuses.zip"] = Zip(statuses, stamp) };
+            var packs = new Dictionary<string, byte[]> { ["icons-cars.zip"] = Zip(cars, stamp), ["icons-statuses.zip"] = Zip(statuses, stamp) };
+            // a server without some pack (the data's Packs list) answers 404 for it
+            return d.Packs == null ? packs : packs.Where(p => d.Packs.Contains(p.Key)).ToDictionary(p => p.Key, p => p.Value);
         }
 
         static IEnumerable<StageDef> All(List<StageDef> s) => s == null ? Enumerable.Empty<StageDef>() : s.SelectMany(x => new[] { x }.Concat(All(x.Items)));

@@ -69,6 +69,8 @@ namespace StubServer
     class FleetData
     {
         public string Version, ContentModified;
+        /// <summary>The icon packs published under Content/ ("icons-cars.zip", "icons-statuses.zip"); null: both.</summary>
+        public List<string> Packs;
         public JsonElement Partner, ReportFormats, ReportTemplates;
         public List<MapItem> Maps = new List<MapItem>();
         public List<AccountData> Accounts = new List<AccountData>();

@@ -1,0 +1,95 @@
+using System;
+using StubServer;
+using Xunit;
+
+namespace AutoGRAPHMobile.Tests
+{
+    /// <summary>J8: what the map URL names (level, period, stage place) and the options it carries for the server's version.</summary>
+    [Collection("app")]
+    public class MapUrlTests
+    {
+        private readonly AppFixture app;
+        public MapUrlTests(AppFixture app) => this.app = app;
+
+        private static string Day(int days) => DateTime.Today.AddDays(days).ToString("yyyyMMdd");
+
+        [Fact]
+        public void GroupMapsNameTheGroupFromItsRowAndFromInside()
+        {
+            var phone = app.LaunchDemo();
+            phone.Tap("ic_car_map");
+            Assert.True(phone.WaitFor("Positions: Trucks", AppFixture.Wait), phone.Screen());
+            Assert.Contains("LastPosition/10?nodeType=1&", phone.Screen());
+            phone.Back();
+            phone.Tap("Trucks");
+            phone.Tap("Long haul");
+            phone.Tap("ic_folder_cars");
+            Assert.True(phone.WaitFor("Positions: Long haul", AppFixture.Wait), phone.Screen());
+            Assert.Contains("LastPosition/11?nodeType=1&", phone.Screen());
+        }
+
+        [Fact]
+        public void RouteCoversTheCarsLastDayOrTheChosenPeriod()
+        {
+            var phone = app.LaunchDemo();
+            phone.Swipe("Ural", left: true);
+            phone.Tap("ROUTE");
+            var day = Day(-3);
+            Assert.True(phone.WaitFor($"js: carTrackRefresh(106,'{day}-0000','{day}-2359')", AppFixture.Wait), phone.Screen());
+            Assert.Contains($"Track/106?sd={day}-0000&ed={day}-2359&", phone.Screen());
+            phone.Back();
+
+            phone.Menu();
+            phone.Tap("One day");
+            phone.Type("dpStartDate", DateTime.Today.AddDays(-2).ToString("dd.MM.yyyy"));
+            phone.Back();
+            phone.Swipe("Ural", left: true);
+            phone.Tap("ROUTE");
+            Assert.True(phone.WaitFor($"Track/106?sd={Day(-2)}-0000&ed={Day(0)}-2359&", AppFixture.Wait), phone.Screen());
+        }
+
+        [Fact]
+        public void StageMapShowsThePlaceAndTimeOfTheStage()
+        {
+            var phone = app.LaunchDemo("Trucks", "GAZelle", "TripsNew", "10:27", "MAP");
+            var day = Day(0);
+            Assert.True(phone.WaitFor($"js: showLocation(103,'Trips',1,'{day}-1027','{day}-1042',55.17", AppFixture.Wait), phone.Screen());
+            Assert.Contains($"Track/103?sd={day}-0000&ed={day}-2359&", phone.Screen());
+        }
+
+        [Fact]
+        public void StopsSwitchSendsStageNamesOnStageServersAndTheStopsFlagBefore()
+        {
+            var phone = app.LaunchDemo("Trucks", "GAZelle", "SwipeTrack", "SettingsMap", "STAGE ICONS");
+            Assert.Contains("js: showStages([\"Trips\",\"Parkings\",\"Engine on\"])", phone.Screen());
+            phone.Back();
+            phone.Back();
+            phone.Tap("SwipeTrack");
+            Assert.True(phone.WaitFor("&flags=2&stages=Trips,Parkings,Engine on", AppFixture.Wait), phone.Screen());
+
+            var old = ServerHost.Start("http://127.0.0.1:0", "2019.1.1.0");
+            try
+            {
+                app.Launch();
+                phone.Type("Login", "demo");
+                phone.Type("Password", "demo");
+                phone.Type("Server address", old.Url);
+                phone.Tap("LOG IN");
+                Assert.True(phone.WaitFor("Trucks", AppFixture.Wait), phone.Screen());
+                phone.Tap("Trucks");
+                phone.Tap("GAZelle");
+                phone.Tap("SwipeTrack");
+                phone.Tap("SettingsMap");
+                phone.Tap("STOPS");
+                Assert.Contains("js: showStops(1)", phone.Screen());
+                phone.Back();
+                phone.Back();
+                phone.Tap("SwipeTrack");
+                Assert.True(phone.WaitFor("&flags=6", AppFixture.Wait), phone.Screen());
+                Assert.DoesNotContain("&stages=", phone.Screen());
+                app.SignOut();
+            }
+            finally { old.StopAsync().Wait(); }
+        }
+    }
+}
