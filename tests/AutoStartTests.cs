@@ -29,7 +29,7 @@ namespace AutoGRAPHMobile.Tests
         [Fact]
         public void ColdStartWithSavedLoginSignsInByItself()
         {
-            var data = Path.Combine(Directory.CreateTempSubdirectory().FullName, "files");
+            var data = Directory.CreateTempSubdirectory().FullName;
             var first = RunPhone(data, "type Login demo", "type Password demo", "type Server " + app.Server.Url, "tap LOG IN", "wait Trucks");
             Assert.Contains("Trucks", first);
 

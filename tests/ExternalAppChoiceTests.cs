@@ -4,7 +4,7 @@ using Xunit;
 
 namespace AutoGRAPHMobile.Tests
 {
-    /// <summary>J12: which apps are offered, a missing app, and a vehicle without coordinates.</summary>
+    /// <summary>J12: which apps are offered, a missing app, and a vehicle without data.</summary>
     [Collection("app")]
     public class ExternalAppChoiceTests
     {
@@ -22,20 +22,25 @@ namespace AutoGRAPHMobile.Tests
             Assert.Contains("intent android.intent.action.VIEW market://details?id=com.google.android.apps.maps", phone.Outside.Last());
 
             Headless.InstalledPackages.Add("com.google.android.apps.maps");
-            phone.LongTap(55.15, 61.35);
-            phone.Tap("Show in Google Maps");
-            Assert.Contains("geo:55.15,61.35?q=55.15,61.35", phone.Outside.Last());
+            try
+            {
+                phone.LongTap(55.15, 61.35);
+                phone.Tap("Show in Google Maps");
+                Assert.Contains("geo:55.15,61.35?q=55.15,61.35", phone.Outside.Last());
+            }
+            finally { Headless.InstalledPackages.Remove("com.google.android.apps.maps"); }
         }
 
         [Fact]
-        public void VehicleWithoutCoordinatesShowsItsAlert()
+        public void VehicleThatNeverReportedOffersNoAppsButItsAlert()
         {
             var phone = app.LaunchDemo("Service cars");
             phone.Swipe("Lada Vesta", left: true);
             phone.Tap("STILL");
-            phone.Tap("Show in Google Maps");
-            Assert.Contains("The vehicle has no coordinates", phone.Screen());
+            Assert.Contains("alert: Error", phone.Screen());
+            Assert.Contains("No data", phone.Screen());
             phone.Tap("OK");
+            Assert.DoesNotContain("Show in Google Maps", phone.Screen());
         }
     }
 }

@@ -25,6 +25,7 @@ namespace AutoGRAPHMobile.Tests
             phone.Tap("Route in Yandex Navigator");
             var route = string.Format(CultureInfo.InvariantCulture, "yandexnavi://build_route_on_map?lat_from={0}&lon_from={1}&lat_to=55.154&lon_to=61.352", Headless.Latitude, Headless.Longitude);
             Assert.True(phone.WaitFor("intent android.intent.action.VIEW " + route, AppFixture.Wait), phone.Screen());
+            Headless.InstalledPackages.Remove("ru.yandex.yandexnavi");
         }
     }
 }

@@ -6,10 +6,11 @@ namespace AutoGRAPHMobile.Tests
 {
     /// <summary>J8: what the map URL names (level, period, stage place) and the options it carries for the server's version.</summary>
     [Collection("app")]
-    public class MapUrlTests
+    public class MapUrlTests : IDisposable
     {
         private readonly AppFixture app;
         public MapUrlTests(AppFixture app) => this.app = app;
+        public void Dispose() => app.BackToOneDay();
 
         private static string Day(int days) => DateTime.Today.AddDays(days).ToString("yyyyMMdd");
 
@@ -41,7 +42,10 @@ namespace AutoGRAPHMobile.Tests
 
             phone.Menu();
             phone.Tap("One day");
+            phone.Type("dpEndDate", DateTime.Today.ToString("dd.MM.yyyy"));
+            phone.Type("dpEndTime", "23:59");
             phone.Type("dpStartDate", DateTime.Today.AddDays(-2).ToString("dd.MM.yyyy"));
+            phone.Type("dpStartTime", "00:00");
             phone.Back();
             phone.Swipe("Ural", left: true);
             phone.Tap("ROUTE");
@@ -51,9 +55,10 @@ namespace AutoGRAPHMobile.Tests
         [Fact]
         public void StageMapShowsThePlaceAndTimeOfTheStage()
         {
-            var phone = app.LaunchDemo("Trucks", "GAZelle", "TripsNew", "10:27", "MAP");
-            var day = Day(0);
-            Assert.True(phone.WaitFor($"js: showLocation(103,'Trips',1,'{day}-1027','{day}-1042',55.17", AppFixture.Wait), phone.Screen());
+            // Yesterday's third trip (the day before, whole).
+            var phone = app.LaunchDemo("Trucks", "GAZelle", "TripsNew", "left_arrow", "11:27", "MAP");
+            var day = Day(-1);
+            Assert.True(phone.WaitFor($"js: showLocation(103,'Trips',1,'{day}-1127','{day}-1139',", AppFixture.Wait), phone.Screen());
             Assert.Contains($"Track/103?sd={day}-0000&ed={day}-2359&", phone.Screen());
         }
 

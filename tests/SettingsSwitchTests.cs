@@ -36,10 +36,10 @@ namespace AutoGRAPHMobile.Tests
         [Fact]
         public void TotalsRowGoesWhenDetailsShowAgain()
         {
-            var phone = app.LaunchDemo("Trucks", "GAZelle", "TripsNew");
+            var phone = app.LaunchDemo("Trucks", "GAZelle", "TripsNew", "left_arrow");
             Assert.True(phone.WaitFor("4 trips", AppFixture.Wait), phone.Screen());
             Toggle(phone, "Show totals row");
-            Assert.Contains("07:57", phone.Screen());
+            Assert.Contains("11:27", phone.Screen());
             Assert.DoesNotContain("4 trips", phone.Screen());
         }
 

@@ -76,7 +76,8 @@ namespace AutoGRAPHMobile
 			if(_masterDetail != null)
 			{
 				// На iPhone не закрываем мастер для кнопок сообщение, объект и пр.
-				if (Device.Idiom == TargetIdiom.Tablet)
+				// A master pinned beside the detail (split, landscape) cannot be hidden.
+				if (Device.Idiom == TargetIdiom.Tablet && _masterDetail.CanChangeIsPresented)
 					_masterDetail.IsPresented = false;
 			}
 		}

@@ -492,8 +492,8 @@ namespace AutoGRAPHMobile
                         NavigationLogging("DetailInfoPageExt", ChangeUiActionType.Close);
                     };
 
-                    // The tablet master pane is hidden while the popup is shown. Every exit path
-                    // restores it.
+                    // The tablet master pane is hidden while the popup is shown, unless it is
+                    // pinned beside the detail. Every exit path restores it.
                     MasterDetailPresentedFalseTablet();
                     Navigation.PushPopupAsync(detailInfoPageExt).ContinueWith(resPush =>
                     {

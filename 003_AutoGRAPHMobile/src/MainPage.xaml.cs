@@ -69,7 +69,9 @@ namespace AutoGRAPHMobile
 		public void Dispose ()
 		{
 			IsGestureEnabled = false;
-			IsPresented = false;
+			// A flyout pinned beside the detail (tablet, landscape) cannot be closed.
+			if (CanChangeIsPresented)
+				IsPresented = false;
 
 			if (mapPage != null) {
 				mapPage.Dispose ();

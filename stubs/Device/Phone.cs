@@ -134,6 +134,10 @@ namespace DeviceStandIn
             Settle();
         }
 
+        /// <summary>Whether a field with exactly this name (ignoring case) is on the screen.</summary>
+        internal bool HasField(string name) => Headless.Run(() =>
+            ScreenReader.Read().Parts.Where(p => p.IsField).Any(p => p.FieldNames.Any(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase))));
+
         private static void Fill(Part part, string text)
         {
             if (part.SearchView != null)

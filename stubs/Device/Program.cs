@@ -93,8 +93,18 @@ namespace DeviceStandIn
                             return true;
                         }
                     }
-                    var space = rest.IndexOf(' ');
-                    phone.Type(space < 0 ? rest : rest.Substring(0, space), space < 0 ? "" : rest.Substring(space + 1));
+                    // type Server address http://... : the longest leading words that name a field on the screen.
+                    var words = rest.Split(' ');
+                    for (int count = words.Length - 1; count > 1; count--)
+                    {
+                        var field = string.Join(" ", words.Take(count));
+                        if (phone.HasField(field))
+                        {
+                            phone.Type(field, string.Join(" ", words.Skip(count)));
+                            return true;
+                        }
+                    }
+                    phone.Type(words[0], string.Join(" ", words.Skip(1)));
                     return true;
                 }
                 case "swipe":

@@ -93,10 +93,6 @@ namespace DeviceStandIn
         public List<Line> Lines = new List<Line>();
         /// <summary>A loading indicator is shown or a list is refreshing.</summary>
         public bool Busy;
-        /// <summary>The pages in front (two on a tablet: flyout and detail), the popup or modal page, for commands.</summary>
-        public List<Page> FrontPages = new List<Page>();
-        public HeadlessDialog Dialog;
-        public PopupPage Popup;
 
         public IEnumerable<Part> Parts => Lines.SelectMany(l => l.Parts);
 

@@ -2,7 +2,6 @@
 // then a modal page, then the main page) and writes what a user would see as text, one element a
 // line. Runs on the UI thread.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -50,7 +49,6 @@ namespace DeviceStandIn
             if (popups.Count > 0)
             {
                 var popup = popups[popups.Count - 1];
-                _model.Popup = popup;
                 ReadPage(popup, 0);
                 AddLine(1, new Part { Text = "[outside]", Outside = popup }.Key("outside"));
                 return;
@@ -68,7 +66,6 @@ namespace DeviceStandIn
 
         private void ReadDialog(HeadlessDialog dialog)
         {
-            _model.Dialog = dialog;
             var title = string.IsNullOrEmpty(dialog.Title) ? dialog.Kind : dialog.Kind + ": " + dialog.Title;
             AddLine(0, new Part { Text = "== " + title + " ==" });
             foreach (var text in SplitLines(dialog.Message))
@@ -122,7 +119,6 @@ namespace DeviceStandIn
                     return;
             }
 
-            _model.FrontPages.Add(page);
             _lastLabel = null;
             ReadHeader(page, indent);
             if (page is ContentPage content)
