@@ -63,11 +63,11 @@ namespace AutoGRAPHMobile.Tests
         }
 
         /// <summary>LOGIN with the typed login, password and this server's address.</summary>
-        public void SignIn(string login, string password)
+        public void SignIn(string login, string password, string server = null)
         {
             Phone.Type("Login", login);
             Phone.Type("Password", password);
-            Phone.Type("Server address", Server.Url);
+            Phone.Type("Server address", server ?? Server.Url);
             Phone.Tap("LOG IN");
         }
 

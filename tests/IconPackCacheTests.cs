@@ -37,10 +37,7 @@ namespace AutoGRAPHMobile.Tests
             try
             {
                 var phone = app.Launch();
-                phone.Type("Login", "demo");
-                phone.Type("Password", "demo");
-                phone.Type("Server address", server.Url);
-                phone.Tap("LOG IN");
+                app.SignIn("demo", "demo", server.Url);
                 Assert.True(phone.WaitFor("toast", AppFixture.Wait), phone.Screen());
                 Assert.Contains("icons-cars", phone.Outside.Last());
                 phone.Tap("Trucks");

@@ -76,10 +76,7 @@ namespace AutoGRAPHMobile.Tests
             try
             {
                 app.Launch();
-                phone.Type("Login", "demo");
-                phone.Type("Password", "demo");
-                phone.Type("Server address", old.Url);
-                phone.Tap("LOG IN");
+                app.SignIn("demo", "demo", old.Url);
                 Assert.True(phone.WaitFor("Trucks", AppFixture.Wait), phone.Screen());
                 phone.Tap("Trucks");
                 phone.Tap("GAZelle");

@@ -31,10 +31,7 @@ namespace AutoGRAPHMobile.Tests
             try
             {
                 var phone = app.Launch();
-                phone.Type("Login", "demo");
-                phone.Type("Password", "demo");
-                phone.Type("Server address", redirector.Urls.First());
-                phone.Tap("LOG IN");
+                app.SignIn("demo", "demo", redirector.Urls.First());
                 Assert.True(phone.WaitFor("[Northern Logistics]", AppFixture.Wait), phone.Screen());
                 phone.Menu();
                 Assert.Contains(app.Server.Url, phone.Screen());
@@ -49,10 +46,7 @@ namespace AutoGRAPHMobile.Tests
             try
             {
                 var phone = app.Launch();
-                phone.Type("Login", "demo");
-                phone.Type("Password", "demo");
-                phone.Type("Server address", old.Url);
-                phone.Tap("LOG IN");
+                app.SignIn("demo", "demo", old.Url);
                 Assert.True(phone.WaitFor("alert: Error", AppFixture.Wait), phone.Screen());
                 Assert.Contains("too old", phone.Screen());
             }

@@ -56,10 +56,7 @@ namespace AutoGRAPHMobile.Tests
             try
             {
                 var phone = app.Launch();
-                phone.Type("Login", "demo");
-                phone.Type("Password", "demo");
-                phone.Type("Server address", old.Url);
-                phone.Tap("LOG IN");
+                app.SignIn("demo", "demo", old.Url);
                 Assert.True(phone.WaitFor("[Northern Logistics]", AppFixture.Wait), phone.Screen());
                 Assert.True(AppFixture.Eventually(() => Online(old, "demo")?.Hub == OnlineUser.AspNet), "not online on the old hub");
                 app.SignOut();
