@@ -15,7 +15,7 @@ namespace AutoGRAPHMobile.Tests
             var phone = app.LaunchDemo("Trucks", "Long haul", "Volvo FH 101", "Fuel up 1.png", "left_arrow.png");
             Assert.Contains("07:43 | Before, l | 237.2 | After, l | 307.2", phone.Screen());
 
-            phone.Tap("Выбор");
+            phone.Tap("Refuels Start level");
             var chooser = phone.Screen();
             Assert.Contains("Drains | Start level 239.3 l | End level 293.8 l | Refuelled: 70.0 l (1) | Drained: 0.0 l (0)", chooser);
             phone.Tap("Drains");

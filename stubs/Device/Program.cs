@@ -181,8 +181,8 @@ namespace DeviceStandIn
                         break;
                     }
                     case "--data":
-                        // The app's files folder (as PhoneOptions.DataDir); the push token and sdcard go beside it.
-                        options.DataDir = Value();
+                        // The app's own folder (as /data/data/<package>): its files/ is the data folder, the push token and sdcard sit beside it.
+                        options.DataDir = System.IO.Path.Combine(Value(), "files");
                         break;
                     case "--gps":
                     {

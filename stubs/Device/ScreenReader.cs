@@ -197,7 +197,7 @@ namespace DeviceStandIn
         {
             if (element == null)
                 return;
-            if (element is VisualElement visual && (!visual.IsVisible || IsOutside(visual)))
+            if (element is VisualElement visual && (!visual.IsVisible || IsOutside(visual) || InCollapsedRow(visual)))
                 return;
 
             switch (element)
@@ -300,6 +300,15 @@ namespace DeviceStandIn
         }
 
         /// <summary>Laid out wholly beyond the edges of what holds it (a side panel parked off screen).</summary>
+        /// <summary>A child of a grid row whose height is 0: nothing of it is seen.</summary>
+        private static bool InCollapsedRow(VisualElement view)
+        {
+            if (!(view.Parent is Grid grid))
+                return false;
+            var row = Grid.GetRow(view);
+            return row < grid.RowDefinitions.Count && grid.RowDefinitions[row].Height.IsAbsolute && grid.RowDefinitions[row].Height.Value == 0;
+        }
+
         private static bool IsOutside(VisualElement view)
         {
             if (!(view.Parent is VisualElement parent) || parent is Page || view.Width <= 0 || view.Height <= 0 || parent.Width <= 0 || parent.Height <= 0)
@@ -326,14 +335,16 @@ namespace DeviceStandIn
             var image = ImageName(button.ImageButton);
             // The picture it shows now (the checked one while checked).
             var shown = button.IsVisibleImageButton ? ImageName(button.Descendants().OfType<Image>().FirstOrDefault()?.Source) : null;
-            if (string.IsNullOrEmpty(text) && button.ExternalControl is Element external)
+            if (button.ExternalControl is Element external)
             {
                 // The tile shown instead of the text (an icon with a caption, a partner card).
                 var inner = new Line();
                 var last = _lastLabel;
                 Walk(external, 0, inner);
                 _lastLabel = last;
-                text = string.Join(" ", inner.Parts.Where(p => p.Element is Label).Select(p => p.Text));
+                var shownText = string.Join(" ", inner.Parts.Where(p => p.Element is Label).Select(p => p.Text));
+                if (!string.IsNullOrEmpty(shownText) || string.IsNullOrEmpty(text))
+                    text = shownText;
             }
             if (string.IsNullOrEmpty(text))
                 text = shown ?? image;
