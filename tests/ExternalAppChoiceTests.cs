@@ -42,5 +42,16 @@ namespace AutoGRAPHMobile.Tests
             phone.Tap("OK");
             Assert.DoesNotContain("Show in Google Maps", phone.Screen());
         }
+
+        [Fact]
+        public void VehicleWithoutCoordinatesShowsItsAlertWhenAnAppIsChosen()
+        {
+            var phone = app.LaunchDemo("Northern Logistics", "City Works", "Municipal");
+            phone.Swipe("Garbage truck 202", left: true);
+            phone.Tap("STILL");
+            phone.Tap("Show in Google Maps");
+            Assert.Contains("The vehicle has no coordinates", phone.Screen());
+            phone.Tap("OK");
+        }
     }
 }

@@ -279,7 +279,7 @@ namespace StubServer
                 Icon = v.Icon, Color = v.Color, LastDT = p?.T, LastAddr = p == null ? null : data.AddressText(p),
                 LastAddrDist = dist, LastAddrSource = p == null ? null : "Places", r = v.r,
                 DTDiff = p == null ? null : Ago(c.Now - p.T, c.Ru), statuses = Statuses(v, p), Stages = StagesOut(v.Stages),
-                Lat = p?.Lat, Lng = p?.Lng, Speed = p?.Speed ?? -1, StateColor = 0
+                Lat = v.NoGps ? null : p?.Lat, Lng = v.NoGps ? null : p?.Lng, Speed = p?.Speed ?? -1, StateColor = 0
             };
         }
 

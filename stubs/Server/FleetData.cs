@@ -31,6 +31,8 @@ namespace StubServer
         public string Name, VRN, Icon, Color, Driver;
         public int Serial, r, SilentMinutes;
         public bool Reporting = true;
+        /// <summary>The tracker reports without a GPS fix: the vehicle's position is unknown.</summary>
+        public bool NoGps;
         public List<StageDef> Stages;
         public List<JsonElement[]> Track;
         [JsonIgnore] public List<Pt> Points = new List<Pt>();
