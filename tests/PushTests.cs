@@ -32,9 +32,7 @@ namespace AutoGRAPHMobile.Tests
         [Fact]
         public void PushShowsAlertWhileSignedIn()
         {
-            var phone = app.Launch();
-            phone.Tap("DEMO");
-            Assert.True(phone.WaitFor("[Northern Logistics]", AppFixture.Wait), phone.Screen());
+            var phone = app.LaunchDemo();
             phone.Push("Geofence", "Volvo FH 101 left Depot");
             Assert.True(phone.WaitFor("Volvo FH 101 left Depot", AppFixture.Wait), phone.Screen());
             Assert.Contains("Geofence", phone.Screen());
@@ -43,9 +41,7 @@ namespace AutoGRAPHMobile.Tests
         [Fact]
         public void StartFromNotificationShowsItAfterTheListLoads()
         {
-            var phone = app.Launch();
-            phone.Tap("DEMO");
-            Assert.True(phone.WaitFor("[Northern Logistics]", AppFixture.Wait), phone.Screen());
+            var phone = app.LaunchDemo();
             phone = app.Launch(freshInstall: false, o => { o.NotificationTitle = "Fuel"; o.NotificationBody = "Refuel 40 l"; });
             Assert.True(phone.WaitFor("Refuel 40 l", AppFixture.Wait), phone.Screen());
             phone.Tap("OK");

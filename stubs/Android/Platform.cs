@@ -375,7 +375,7 @@ namespace Xamarin.Forms.Platform.Android
                 app.ModalPopped += OnModalPopped;
                 app.ModalPushed += OnModalPushed;
             }
-            foreach (var e in app.Descendants()) Hook(e);
+            HookTree(app);
             Schedule();
         }
 
@@ -395,7 +395,7 @@ namespace Xamarin.Forms.Platform.Android
             Hook(root);
             foreach (var d in root.Descendants()) Hook(d);
         }
-        private static void OnModalPushing(object sender, ModalPushingEventArgs e) { Hook(e.Modal); foreach (var d in e.Modal.Descendants()) Hook(d); Schedule(); }
+        private static void OnModalPushing(object sender, ModalPushingEventArgs e) { HookTree(e.Modal); Schedule(); }
         private static void OnModalPopped(object sender, ModalPoppedEventArgs e) => Schedule();
         private static void OnModalPushed(object sender, ModalPushedEventArgs e) => Schedule();
 
@@ -452,7 +452,6 @@ namespace Xamarin.Forms.Platform.Android
         {
             _updatePosted = false;
             var now = Visible();
-            foreach (var p in now) HookTree(p);
             var gone = _shown.Where(p => !now.Contains(p)).ToList();
             var added = now.Where(p => !_shown.Contains(p)).ToList();
             _shown = now;
