@@ -17,7 +17,6 @@ namespace AutoGRAPHMobile.Tests
     /// </summary>
     public sealed class AppFixture : IDisposable
     {
-        public const string PackageData = "/data/data/ru.melrera.AutoGRAPHDroidV3";
         public static readonly TimeSpan Wait = TimeSpan.FromSeconds(30);
 
         public RunningServer Server { get; }
@@ -26,7 +25,11 @@ namespace AutoGRAPHMobile.Tests
         public AppFixture()
         {
             Server = ServerHost.Start("http://127.0.0.1:0");
+            DataRoot = Directory.CreateTempSubdirectory("agm-phone-").FullName;
         }
+
+        /// <summary>The app's own folder for this run (the phone's /data/data/&lt;package&gt;), made fresh under the temporary folder.</summary>
+        public string DataRoot { get; }
 
         public string HostPort => new Uri(Server.Url).Authority;
 
@@ -37,16 +40,11 @@ namespace AutoGRAPHMobile.Tests
                 SignOut();
             if (freshInstall && Directory.Exists(DataRoot))
                 Directory.Delete(DataRoot, true);
-            var options = new PhoneOptions().MapDemo(HostPort);
-            var dataDir = Environment.GetEnvironmentVariable("PHONE_DATA_DIR");
-            if (dataDir != null)
-                options.DataDir = Path.Combine(dataDir, "files");
+            var options = new PhoneOptions { DataDir = Path.Combine(DataRoot, "files") }.MapDemo(HostPort);
             configure?.Invoke(options);
             Phone = Phone.Start(options);
             return Phone;
         }
-
-        public static string DataRoot => Environment.GetEnvironmentVariable("PHONE_DATA_DIR") ?? PackageData;
 
         /// <summary>Closes what is open on top (alerts, popups) and leaves the main page through the menu, as a user signs out.</summary>
         public void SignOut()

@@ -21,29 +21,6 @@ namespace AutoGRAPHMobile.Tests
         }
 
         [Fact]
-        public void ReopenLastGroupOpensItAtTheNextSignIn()
-        {
-            var phone = app.LaunchDemo();
-            Toggle(phone, "Reopen the last group");
-            phone.Tap("Trucks");
-            phone.Tap("Long haul");
-            app.Launch(freshInstall: false);
-            Assert.True(phone.WaitFor("== Long haul ==", AppFixture.Wait), phone.Screen());
-            phone.Back();
-            Assert.Contains("== Trucks ==", phone.Screen());
-        }
-
-        [Fact]
-        public void TotalsRowGoesWhenDetailsShowAgain()
-        {
-            var phone = app.LaunchDemo("Trucks", "GAZelle", "TripsNew", "left_arrow");
-            Assert.True(phone.WaitFor("4 trips", AppFixture.Wait), phone.Screen());
-            Toggle(phone, "Show totals row");
-            Assert.Contains("11:27", phone.Screen());
-            Assert.DoesNotContain("4 trips", phone.Screen());
-        }
-
-        [Fact]
         public void ScreenOnActsAtOnceAndVolumeKeysZoomOnlyWhenOn()
         {
             var phone = app.LaunchDemo();

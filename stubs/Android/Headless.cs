@@ -24,10 +24,15 @@ namespace Xamarin.Forms.Platform.Android
         public static bool IsTablet;
         public static string AppDir = AppContext.BaseDirectory;
         private static string _dataDir, _externalStorageDir, _deviceId;
-        /// <summary>The app's files folder (Context.FilesDir); default /data/data/&lt;package&gt;/files, as on a phone.</summary>
+        /// <summary>The user's own application data folder, read before Launch points HOME at the app's files folder.</summary>
+        private static readonly string UserDataRoot = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+        /// <summary>
+        /// The app's files folder (Context.FilesDir); default &lt;local application data&gt;/&lt;package&gt;/files, a folder the
+        /// user running the phone owns, onto which the phone's /data/data/&lt;package&gt; is mapped.
+        /// </summary>
         public static string DataDir
         {
-            get => _dataDir ?? Path.Combine("/data/data", PackageName ?? "app", "files");
+            get => _dataDir ?? Path.Combine(UserDataRoot, PackageName ?? "app", "files");
             set => _dataDir = value;
         }
         /// <summary>Android.OS.Environment.ExternalStorageDirectory (/sdcard); default &lt;DataDir&gt;/../sdcard.</summary>
@@ -36,7 +41,7 @@ namespace Xamarin.Forms.Platform.Android
             get => _externalStorageDir ?? Path.GetFullPath(Path.Combine(DataDir, "..", "sdcard"));
             set => _externalStorageDir = value;
         }
-        /// <summary>The app's own data folder (/data/data/&lt;package&gt;): the parent of DataDir.</summary>
+        /// <summary>The app's own data folder (the phone's /data/data/&lt;package&gt;): the parent of DataDir.</summary>
         public static string AppDataRoot => Path.GetDirectoryName(Path.GetFullPath(DataDir).TrimEnd('/'));
 
         public static double Latitude = 55.7558, Longitude = 37.6173, Accuracy = 10;
