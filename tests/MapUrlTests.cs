@@ -58,8 +58,15 @@ namespace AutoGRAPHMobile.Tests
             // Yesterday's third trip (the day before, whole).
             var phone = app.LaunchDemo("Trucks", "GAZelle", "TripsNew", "left_arrow", "11:27", "MAP");
             var day = Day(-1);
-            Assert.True(phone.WaitFor($"js: showLocation(103,'Trips',1,'{day}-1127','{day}-1139',", AppFixture.Wait), phone.Screen());
+            Assert.True(phone.WaitFor($"js: showLocation(103,'Trips',1,'{day}-1127','{day}-1139',55.16,61.402)", AppFixture.Wait), phone.Screen());
             Assert.Contains($"Track/103?sd={day}-0000&ed={day}-2359&", phone.Screen());
+
+            // A stage name with an apostrophe stays inside its quoted script string.
+            phone = app.LaunchDemo("Northern Logistics", "City Works");
+            Assert.True(phone.WaitFor("Municipal", AppFixture.Wait), phone.Screen());
+            foreach (var text in new[] { "Municipal", "Street cleaning", "Sweeper 201", "Ignition.png", "Engine on", "Driver's trips", "05:27", "MAP" })
+                phone.Tap(text);
+            Assert.True(phone.WaitFor(@"js: showLocation(201,'Driver\u0027s trips',1,", AppFixture.Wait), phone.Screen());
         }
 
         [Fact]

@@ -23,8 +23,10 @@ namespace AutoGRAPHMobile.Tests
             var redirector = builder.Build();
             redirector.Run(context =>
             {
+                // A first hop to a relative Location on this server, then on to the app's server.
                 context.Response.StatusCode = StatusCodes.Status307TemporaryRedirect;
-                context.Response.Headers.Location = app.Server.Url + context.Request.Path;
+                context.Response.Headers.Location = context.Request.Path.StartsWithSegments("/moved", out var rest)
+                    ? app.Server.Url + rest : "/moved" + context.Request.Path;
                 return System.Threading.Tasks.Task.CompletedTask;
             });
             redirector.StartAsync().Wait();

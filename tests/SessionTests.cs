@@ -50,6 +50,22 @@ namespace AutoGRAPHMobile.Tests
         }
 
         [Fact]
+        public void LiveConnectionIsRetriedUntilTheHubAnswers()
+        {
+            app.Server.State.HubDown = true;
+            try
+            {
+                var phone = app.Launch();
+                app.SignIn("demo", "demo");
+                Assert.True(phone.WaitFor("[Northern Logistics]", AppFixture.Wait), phone.Screen());
+                System.Threading.Thread.Sleep(2000);
+                Assert.Null(Online(app.Server, "demo"));
+            }
+            finally { app.Server.State.HubDown = false; }
+            Assert.True(AppFixture.Eventually(() => Online(app.Server, "demo")?.Hub == OnlineUser.AspNetCore), "not online once the hub answers");
+        }
+
+        [Fact]
         public void ServerBefore2021UsesTheOldHub()
         {
             var old = ServerHost.Start("http://127.0.0.1:0", "2020.5.1.0");

@@ -34,9 +34,11 @@ namespace AutoGRAPHMobile.Tests
         public void LoginOpensCarListAndIsRemembered()
         {
             var phone = app.Launch();
+            int logins = app.Requests("/ApiMobile/Login");
             app.SignIn("demo", "demo");
             Assert.True(phone.WaitFor("Northern Logistics", AppFixture.Wait), phone.Screen());
             Assert.Contains("Trucks", phone.Screen());
+            Assert.Equal(logins + 1, app.Requests("/ApiMobile/Login"));
 
             app.SignOut();
             var screen = phone.Screen();

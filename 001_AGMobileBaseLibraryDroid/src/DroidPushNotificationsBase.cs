@@ -52,9 +52,12 @@ namespace AGMobileBaseLibrary.Droid
                     new RequestBuilder().TokenGcm(token, oldToken, GetDeviceId(), p).ContinueWith(
                     res =>
                     {
-                        // Reading Result only observes the request outcome; nothing is done with
-                        // it, and a faulted request throws here inside the continuation.
-                        _ = res.Result.ok;
+                        // A failed request is logged; otherwise reading Result only observes the
+                        // outcome and nothing is done with it.
+                        if (res.IsFaulted)
+                            LoggingService.Error($"{tag} - {res.Exception.GetBaseException().Message}");
+                        else
+                            _ = res.Result.ok;
                     });
                 }
             });

@@ -131,7 +131,7 @@ namespace AGMobileBaseLibrary.Droid
             var page = Element as SearchPage;
             if (e != null && page != null)
             {
-                page.StartSearchCommand(e.NewText);
+                page.StartSearchCommand(e.Query);
                 e.Handled = true;
             }
         }
@@ -301,7 +301,8 @@ namespace AGMobileBaseLibrary.Droid
         }
         protected override void Dispose(bool disposing)
         {
-            base.Dispose(disposing);
+            // The listener is removed while its handle is still valid, before the base releases
+            // it.
             if (_isNeedRemoveListener)
             {
                 // The toolbar is looked up again by id, so if another view now holds that id the
@@ -310,6 +311,7 @@ namespace AGMobileBaseLibrary.Droid
                 tb?.RemoveOnLayoutChangeListener(this);
                 _isNeedRemoveListener = false;
             }
+            base.Dispose(disposing);
         }
 
     }

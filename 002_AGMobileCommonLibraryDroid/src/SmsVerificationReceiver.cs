@@ -79,8 +79,9 @@ namespace AGMobileCommonLibrary.Droid
                                             // never in this broadcast.
                                             _activity.StartActivityForResult(consentIntent, SMS_CONSENT_REQUEST);
                                         }
-                                        catch
+                                        catch (System.Exception exc)
                                         {
+                                            AutoGRAPHMobile.App.LoggingService.Error($"SMS consent: {exc.Message}");
                                         }
                                     }
                                 }

@@ -329,6 +329,12 @@ namespace AutoGRAPHMobile
 
                 dialog2fa.ClosedPage += (TwoFaPage.ResultTwoFaPage promtResult) =>
                 {
+                    // Cleared before unsubscribing so a code arriving afterwards creates no
+                    // reference to the closed dialog; both come before a retry, which subscribes
+                    // afresh.
+                    dialog2fa = null;
+                    UnsubscribePushNotification();
+                    UnsubscribeSmsNotification();
                     if (promtResult.Ok)
                     {
                         // Retries the login with the server's token and the entered code; this
@@ -339,11 +345,6 @@ namespace AutoGRAPHMobile
                     {
                         App.NotificationService.ErrorLoadAccount();
                     }
-                    // Cleared before unsubscribing so a code arriving afterwards creates no
-                    // reference to the closed dialog.
-                    dialog2fa = null;
-                    UnsubscribePushNotification();
-                    UnsubscribeSmsNotification();
                 };
 
                 dialog2fa.SetText(text);

@@ -138,9 +138,9 @@ namespace AndroidX.AppCompat.Widget
 
         public partial class QueryTextSubmitEventArgs : EventArgs
         {
-            public QueryTextSubmitEventArgs(bool handled, string newText) { Handled = handled; NewText = newText; }
+            public QueryTextSubmitEventArgs(bool handled, string query) { Handled = handled; Query = query; }
             public bool Handled { get; set; }
-            public string NewText { get; }
+            public string Query { get; }
         }
     }
 }

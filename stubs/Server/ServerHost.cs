@@ -30,6 +30,13 @@ namespace StubServer
             builder.Services.AddSignalR();
             builder.Services.AddSingleton(state);
             var app = builder.Build();
+            app.Use(async (context, next) =>
+            {
+                if (state.HubDown && context.Request.Path.StartsWithSegments("/signalr"))
+                    context.Response.StatusCode = 503;
+                else
+                    await next();
+            });
             new Api(data, state).Map(app);
             app.MapHub<MessagingHub>("/signalr/messagingHub");
             new SignalR2(state, app.Lifetime.ApplicationStopping).Map(app);
@@ -118,6 +125,8 @@ namespace StubServer
         /// <summary>One line per request handled: "POST /ApiMobile/SubNodes demo".</summary>
         public IReadOnlyList<string> Requests { get { lock (gate) return requests.ToList(); } }
         public int SessionCount { get { lock (gate) return sessions.Count; } }
+        /// <summary>While set, both SignalR hubs answer 503, as a server whose live service is down.</summary>
+        public bool HubDown { get; set; }
 
         internal void Log(string method, string path, string login, string extra = null)
         {

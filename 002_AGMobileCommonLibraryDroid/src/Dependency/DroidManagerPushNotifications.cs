@@ -161,7 +161,7 @@ namespace AGMobileCommonLibrary.Droid.Dependency
                     }
                 }
             }
-            catch { };
+            catch (System.Exception exc) { LoggingService.Error($"NotificationFromStartApp: {exc.Message}"); };
         }
     }
 }

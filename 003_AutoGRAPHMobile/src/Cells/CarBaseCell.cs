@@ -124,9 +124,11 @@ namespace AutoGRAPHMobile.Cells
                             if(gridStatuses.Children[iView] is CachedImage imageStatus)
                             {
                                 var status = arrayIsStatuses[i];
-                                imageStatus.Source = status.Image;
-                                ((ColorSpaceTransformation) imageStatus.Transformations[0]).RGBAWMatrix =
-                                    status.RGBAWMatrix;
+                                // A null status empties the image, as AddImage does.
+                                imageStatus.Source = status?.Image;
+                                if (status != null)
+                                    ((ColorSpaceTransformation) imageStatus.Transformations[0]).RGBAWMatrix =
+                                        status.RGBAWMatrix;
                                 // The image is reloaded so the new colour matrix is applied to the
                                 // reused view.
                                 imageStatus.ReloadImage();

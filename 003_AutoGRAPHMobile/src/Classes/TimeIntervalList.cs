@@ -25,8 +25,8 @@ namespace AutoGRAPHMobile.Classes
             switch (typeIntervals)
             {
                 case TypeIntervals.BeginHour: 
-                    // Removes only minutes, so seconds stay: at 14:37:25 the start is 14:00:25.
-                    return new SelectorDateTimeSpan(dt.AddMinutes(-dt.Minute), tm);
+                    // The start of the current hour: at 14:37:25 the start is 14:00:00.
+                    return new SelectorDateTimeSpan(td.AddHours(dt.Hour), tm);
                 case TypeIntervals.BeginDay:
                     return new SelectorDateTimeSpan(td, tm); 
                 case TypeIntervals.BeginWeek: 
@@ -53,9 +53,9 @@ namespace AutoGRAPHMobile.Classes
                     // One month back plus a day: on 15 March the start is 16 February at midnight.
                     return new SelectorDateTimeSpan(td.AddMonths(-1).AddDays(1), tm);
                 case TypeIntervals.PreviousHour: 
-                    // The whole previous hour, ending at the start of the current hour (seconds
-                    // kept as above): at 14:37 it is 13:00 to 14:00.
-                    return new SelectorDateTimeSpan(dt.AddMinutes(-dt.Minute).AddHours(-1), dt.AddMinutes(-dt.Minute));
+                    // The whole previous hour, ending at the start of the current hour: at 14:37 it
+                    // is 13:00 to 14:00.
+                    return new SelectorDateTimeSpan(td.AddHours(dt.Hour - 1), td.AddHours(dt.Hour));
                 case TypeIntervals.PreviousDay: 
                     // Yesterday from midnight to today's midnight.
                     return new SelectorDateTimeSpan(td.AddDays(-1), td);

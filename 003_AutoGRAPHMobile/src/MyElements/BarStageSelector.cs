@@ -210,9 +210,8 @@ namespace AutoGRAPHMobile.MyElements
             // 60 per slot, 14 spare, spacing 14 + 14/4 = 17.
             double startWidth = Width / _itemsToShow;
             double ww = Math.Max(0, startWidth - ITEM_WIDTH);
-            // With a single item the divisor is zero; 0/0 gives NaN, which the int cast does not
-            // turn into a meaningful spacing.
-            _linearLayout.ItemSpacing = (int)(ww + (ww / (_itemsToShow - 1)));
+            // A single item has no gap to spread the spare width over, so its spacing is zero.
+            _linearLayout.ItemSpacing = _itemsToShow > 1 ? (int)(ww + (ww / (_itemsToShow - 1))) : 0;
 
             // Restores the previous scroll position only when the size actually changes, such as
             // on rotation.

@@ -101,9 +101,13 @@ namespace AutoGRAPHMobile.Server
                                         }
                                     }
                                 }
-                                catch
+                                catch (Exception e)
                                 {
-
+                                    // A group that cannot be parsed gets an error row, as a
+                                    // vehicle does.
+                                    Car car = new Car(e.Message);
+                                    car.InitCarBase(_account, managerEvent);
+                                    listCarBase.Add(car);
                                 }
                             }
                         }

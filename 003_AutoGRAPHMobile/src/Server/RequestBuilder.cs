@@ -120,7 +120,7 @@ namespace AutoGRAPHMobile.Server {
         internal HttpClientAndContent login(string domain, string login, string password, int utcoffset, int carCount,
                 string t2FA, string uCode, string devId) {
             //  Api/Login - старый вариант. ApiMobile/Login - новый вариант с поддержкой мобильных фич на стороне сервера
-            string strPathApiMobile = apiPathArray[0];
+            string strPathApiMobile = apiPathArray[versionApi];
             string locale = AgmUtility.GetCurrentCulture(true);
             var paramApiMobile = new ApiMobileLoginModel() {
                 login = login,
@@ -460,8 +460,8 @@ namespace AutoGRAPHMobile.Server {
             // Only 302, 301 and 307 are followed; 303 and 308 are returned as they are.
             if (Response.StatusCode == HttpStatusCode.Found || Response.StatusCode == HttpStatusCode.Moved || Response.StatusCode == HttpStatusCode.RedirectKeepVerb) {
                 if (paramRedirect.maxStackRedirect > 0) {
-                    // Location may be relative; a relative Uri has no Scheme and would throw here.
-                    Response = await ClientPostAsync(Response.Headers.Location, paramRedirect);
+                    // A relative Location is resolved against the address that answered.
+                    Response = await ClientPostAsync(new Uri(Response.RequestMessage.RequestUri, Response.Headers.Location), paramRedirect);
                 }
             }
 

@@ -100,7 +100,7 @@ namespace AutoGRAPHMobile.SignalR
                 try
                 {
                     Thread.Sleep(1000);
-                    _connection.Start();
+                    _connection.Start().GetAwaiter().GetResult();
                 }
                 catch (Exception exc)
                 {

@@ -82,11 +82,20 @@ namespace AutoGRAPHMobile.SignalR
             BaseServerResult result = new BaseServerResult();
             try
             {
-                // Repeats StartAsync until connected or cancelled; a thrown exception ends the
-                // loop and becomes an error result.
+                // Repeats StartAsync until connected or cancelled; a failed start is logged and
+                // tried again after the same 5 s as the reconnects. Only cancellation ends the
+                // loop with an error result.
                 while (connection.State != HubConnectionState.Connected && !cancellationToken.IsCancellationRequested)
                 {
-                    await connection.StartAsync(cancellationToken);
+                    try
+                    {
+                        await connection.StartAsync(cancellationToken);
+                    }
+                    catch (Exception exc) when (!cancellationToken.IsCancellationRequested)
+                    {
+                        App.LoggingService.Error($"SignalRConnectTask 2021_1_1: {exc.Message}");
+                        await Task.Delay(TimeSpan.FromSeconds(5), cancellationToken);
+                    }
                 }
             }
             catch (Exception exc)

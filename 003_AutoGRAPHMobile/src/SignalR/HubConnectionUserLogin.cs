@@ -1,6 +1,7 @@
 using AutoGRAPHMobile.Classes;
 using Microsoft.AspNet.SignalR.Client;
 using System;
+using System.Threading.Tasks;
 
 namespace AutoGRAPHMobile.SignalR
 {
@@ -29,7 +30,7 @@ namespace AutoGRAPHMobile.SignalR
         }
 
         /// <summary>
-        /// Matches the organisation of the last login that did not throw, not the one given to the
+        /// Matches the organisation of the last login that has not failed, not the one given to the
         /// constructor; -1 means no login has been sent yet.
         /// </summary>
         public bool EqualsId(int _idorg)
@@ -42,10 +43,11 @@ namespace AutoGRAPHMobile.SignalR
             var cult = AgmUtility.GetCurrentCulture(true);
             try
             {
-                messagingHub.Invoke("userLogin", this.idorg, this.userId, this.sUserLogin, this.sUserName, cult, this.utcOffSet);
-                // Invoke is not awaited, so only a synchronous throw resets the id; an error from
-                // the server call itself goes unnoticed.
+                // Invoke is not awaited; a synchronous throw or a later failure of the server call
+                // resets the id so the login is sent again.
                 invokeIdOrg = this.idorg;
+                messagingHub.Invoke("userLogin", this.idorg, this.userId, this.sUserLogin, this.sUserName, cult, this.utcOffSet)
+                    .ContinueWith(res => { invokeIdOrg = -1; App.LoggingService.Error($"userLogin: {res.Exception?.GetBaseException().Message}"); }, TaskContinuationOptions.OnlyOnFaulted);
             }
             catch (Exception) { invokeIdOrg = -1; }
         }

@@ -1,5 +1,6 @@
 using AutoGRAPHMobile.Classes;
 using Microsoft.AspNetCore.SignalR.Client;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 
 namespace AutoGRAPHMobile.SignalR
@@ -39,10 +40,11 @@ namespace AutoGRAPHMobile.SignalR
             var cult = AgmUtility.GetCurrentCulture(true);
             try
             {
-                // InvokeAsync is not awaited, so its failures are not caught and _invokeIdOrg is
-                // still set. The hardware id is sent here but not by the older login class.
-                _connection.InvokeAsync("UserLoginMobile", _idorg, _userId, _userLogin, _userName, cult, _utcOffSet, _hardwareId);
+                // InvokeAsync is not awaited; a later failure clears _invokeIdOrg so the login is
+                // sent again. The hardware id is sent here but not by the older login class.
                 _invokeIdOrg = _idorg;
+                _connection.InvokeAsync("UserLoginMobile", _idorg, _userId, _userLogin, _userName, cult, _utcOffSet, _hardwareId)
+                    .ContinueWith(res => { _invokeIdOrg = -1; App.LoggingService.Error($"UserLoginMobile: {res.Exception?.GetBaseException().Message}"); }, TaskContinuationOptions.OnlyOnFaulted);
             }
             catch { _invokeIdOrg = -1; }
         }

@@ -109,7 +109,7 @@ namespace AutoGRAPHMobile.Classes.Contents
                     string targetUrl = domain + content;
                     
                     var httpClientHandler = HttpClientAndContent.GetHttpClientHandler();
-                    httpClientHandler.SslProtocols = SslProtocols.Tls11 | SslProtocols.Tls12 | SslProtocols.Tls | SslProtocols.Default | SslProtocols.Ssl2;
+                    httpClientHandler.SslProtocols = SslProtocols.Tls12 | SslProtocols.Tls13;
 
                     using (HttpClient client = new HttpClient(httpClientHandler))
                     {
@@ -130,7 +130,7 @@ namespace AutoGRAPHMobile.Classes.Contents
                             }
                             else
                             {
-                                DateTime lastModified = responseHead.Content.Headers.LastModified.Value.DateTime;
+                                DateTime lastModified = responseHead.Content.Headers.LastModified?.DateTime ?? DateTime.UtcNow;
 
                                 if (string.IsNullOrEmpty(sLastSha))
                                     _sha = await GetSha(Path.ChangeExtension(targetUrl, "txt"), client);

@@ -17,5 +17,5 @@ namespace AutoGRAPHMobile.Classes.Maps {
 		event EventHandler ShowSelectorMaps;
 	}
 
-	enum TrackOnMapPage { Limited, NotLimited = 0 };
+	enum TrackOnMapPage { Limited, NotLimited };
 }

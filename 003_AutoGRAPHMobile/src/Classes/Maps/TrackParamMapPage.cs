@@ -1,6 +1,7 @@
 using AutoGRAPHMobile.Server;
 using System;
 using System.Globalization;
+using System.Web;
 
 namespace AutoGRAPHMobile.Classes.Maps
 {
@@ -38,9 +39,9 @@ namespace AutoGRAPHMobile.Classes.Maps
             EndTime = endTime;
             TrackLimited = TrackOnMapPage.Limited;
 
-            // Only the location script is set here. {5:f} keeps two decimals, so 55.751244 becomes
-            // 55.75. stageName goes in quotes as given.
-            StrScriptShowLocation = string.Format(_ciUS, "showLocation({0:d},'{1}',{2:d},'{3}','{4}',{5:f},{6:f})", carId, stageName, status, MapScriptToWeb.getMapDateTimeString(startTime), MapScriptToWeb.getMapDateTimeString(endTime), latitude, longitude);
+            // Only the location script is set here. {5:R} keeps every decimal of the coordinates,
+            // and stageName is escaped for the quoted script string.
+            StrScriptShowLocation = string.Format(_ciUS, "showLocation({0:d},'{1}',{2:d},'{3}','{4}',{5:R},{6:R})", carId, HttpUtility.JavaScriptStringEncode(stageName), status, MapScriptToWeb.getMapDateTimeString(startTime), MapScriptToWeb.getMapDateTimeString(endTime), latitude, longitude);
         }
     }
 }
