@@ -89,6 +89,7 @@ namespace AutoGRAPHMobile.Tests
                 phone.Tap("GAZelle");
                 phone.Tap("SwipeTrack");
                 phone.Tap("SettingsMap");
+                Assert.True(phone.WaitFor("STOPS (off)", AppFixture.Wait), phone.Screen());
                 phone.Tap("STOPS");
                 Assert.Contains("js: showStops(1)", phone.Screen());
                 phone.Back();
