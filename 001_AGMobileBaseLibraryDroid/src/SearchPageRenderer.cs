@@ -256,7 +256,7 @@ namespace AGMobileBaseLibrary.Droid
                             searchView.QueryTextChange += searchView_QueryTextChange;
                             searchView.QueryTextSubmit += searchView_QueryTextSubmit;
                             searchView.ImeOptions = (int)Android.Views.InputMethods.ImeAction.Search;
-                            searchView.InputType = 160;
+                            searchView.InputType = (int)Android.Text.InputTypes.TextVariationWebEditText;
                             // int.MaxValue lets the expanded box fill the whole toolbar width.
                             searchView.MaxWidth = int.MaxValue;
                         }

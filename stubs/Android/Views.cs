@@ -1,5 +1,5 @@
 // Stands in for Android.Views: View (size and layout-change callbacks), the window manager and display (rotation =
-// Headless.Rotation), menus, Window flags / soft-input mode, key events, and Android.Views.InputMethods.
+// Headless.Rotation), menus, Window flags / soft-input mode, key events, Android.Views.InputMethods, and Android.Text.InputTypes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -138,4 +138,10 @@ namespace Android.Views
 namespace Android.Views.InputMethods
 {
     public enum ImeAction { None = 1, Go = 2, Search = 3, Send = 4, Next = 5, Done = 6 }
+}
+
+namespace Android.Text
+{
+    [System.Flags]
+    public enum InputTypes { TextVariationWebEditText = 160 }
 }

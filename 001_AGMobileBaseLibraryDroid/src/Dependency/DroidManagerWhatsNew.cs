@@ -84,7 +84,7 @@ namespace AGMobileBaseLibrary.Droid.Dependency
                 {
                     // Same lookup as GetLastWhatsNew, but with one cumulative HTML file per
                     // culture and no version.
-                    var fileName = Path.Combine("WhatsNew", "All", fullCulture, $"WhatsNew.html");
+                    var fileName = Path.Combine("WhatsNew", "All", fullCulture, "WhatsNew.html");
                     stream = _activity.Assets.Open(fileName);
                 }
                 catch
@@ -94,7 +94,7 @@ namespace AGMobileBaseLibrary.Droid.Dependency
 
                 if (stream == null)
                 {
-                    var fileName = Path.Combine("WhatsNew", "All", "en_US", $"WhatsNew.html");
+                    var fileName = Path.Combine("WhatsNew", "All", "en_US", "WhatsNew.html");
                     stream = _activity.Assets.Open(fileName);
                 }
 
