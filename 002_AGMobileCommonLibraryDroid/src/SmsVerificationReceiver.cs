@@ -33,7 +33,7 @@ namespace AGMobileCommonLibrary.Droid
             IntentFilter filter = new IntentFilter(Android.Gms.Auth.Api.Phone.SmsRetriever.SmsRetrievedAction);
             // Passing SendPermission means only a sender holding that permission can deliver the
             // broadcast to this receiver.
-            _activity.RegisterReceiver(this, filter, Android.Gms.Auth.Api.Phone.SmsRetriever.SendPermission, (Handler)null);
+            _activity.RegisterReceiver(this, filter, Android.Gms.Auth.Api.Phone.SmsRetriever.SendPermission, null);
         }
 
         // Call this function to stop listening for a broadcast. Must unregister

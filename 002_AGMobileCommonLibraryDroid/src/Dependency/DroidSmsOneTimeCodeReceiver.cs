@@ -40,7 +40,7 @@ namespace AGMobileCommonLibrary.Droid.Dependency
             // The receiver is registered before the consent request starts, so a broadcast
             // arriving right away is not missed.
             _smsVerificationReceiver.RegisterReceiver();
-            var task = Android.Gms.Auth.Api.Phone.SmsRetriever.GetClient(_smsVerificationReceiver.Activity).StartSmsUserConsent(_senderName);                        
+            Android.Gms.Auth.Api.Phone.SmsRetriever.GetClient(_smsVerificationReceiver.Activity).StartSmsUserConsent(_senderName);                        
         }
 
         public void Stop()
