@@ -61,9 +61,7 @@ namespace AutoGRAPHMobile.Droid.Dependency
 				builder = builder.Body(text);
 			}
 
-			var email = builder.Build();
-
-			return email;
+			return builder.Build();
 		}
 
 		#endregion
