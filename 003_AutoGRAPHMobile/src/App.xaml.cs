@@ -154,13 +154,13 @@ namespace AutoGRAPHMobile
 
 			// Throws if the version string from IManagerVersion is not in a form Version can
 			// parse, such as "1.2.3".
-			Version curSdkVersion = new Version(strVersionApp);
-			var curVersion = SettingsClass.GetLastAppVersion();
-			if (curVersion != null)
+			Version curAppVersion = new Version(strVersionApp);
+			var lastAppVersion = SettingsClass.GetLastAppVersion();
+			if (lastAppVersion != null)
 			{
 				// Release notes appear only on an upgrade, for example 1.4.0 to 1.5.0. A downgrade
 				// or the same version keeps the stored value and shows nothing.
-				if (curSdkVersion > curVersion)
+				if (curAppVersion > lastAppVersion)
 				{
 					// была обнова
 					var lastWhatsNew = DependencyService.Get<IManagerWhatsNew>().GetLastWhatsNew(strVersionApp);
@@ -177,13 +177,13 @@ namespace AutoGRAPHMobile
 					}
 					// Saved whether or not notes exist, so each upgrade shows its notes at most
 					// once.
-					SettingsClass.SaveLastAppVersion(curSdkVersion);
+					SettingsClass.SaveLastAppVersion(curAppVersion);
 				}
 			}
 			else
 			{
 				// первый запуск
-				SettingsClass.SaveLastAppVersion(curSdkVersion);
+				SettingsClass.SaveLastAppVersion(curAppVersion);
 			}
 
 			// The notes page replaces the normal start; StartApp runs later from its close
@@ -263,8 +263,7 @@ namespace AutoGRAPHMobile
 		private static void CreateStartPage()
 		{
 			lastAccount = null;
-			var mainPage = new StartPage();
-			Current.MainPage = mainPage;
+			Current.MainPage = new StartPage();
 		}
 
 		private static void CreateMainPageCS(Account account, bool isNotification = false)

@@ -11,7 +11,7 @@ namespace AutoGRAPHMobile
 {
 	public class BaseContentPage : ContentPage, IDisposable
 	{
-		protected bool _disposable = false;
+		protected bool _disposed = false;
 		/// <summary>
 		/// Stays null unless a subclass sets it; the tablet helpers then do nothing.
 		/// </summary>
@@ -54,9 +54,9 @@ namespace AutoGRAPHMobile
 		public virtual void Dispose()
 		{
 			// Guard makes repeated Dispose calls harmless.
-			if (!_disposable)
+			if (!_disposed)
 			{
-				_disposable = true;
+				_disposed = true;
 				ClearChildPage();
 			}
 		}

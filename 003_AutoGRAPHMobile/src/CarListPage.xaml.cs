@@ -727,7 +727,7 @@ namespace AutoGRAPHMobile
             }
         }
 
-        async Task<List<CarListPage>> CallGroupPagesAsync(Account _account, IMapPage gMapPage, CarListPage rootPage, List<LoadResultCarsGroup> lLoadResultCarsGroup, MainPageCS masterDetail)
+        async Task<List<CarListPage>> CallGroupPagesAsync(Account account, IMapPage gMapPage, CarListPage rootPage, List<LoadResultCarsGroup> lLoadResultCarsGroup, MainPageCS masterDetail)
         {
             List<CarListPage> lCallPages = new List<CarListPage>();
 
@@ -742,7 +742,7 @@ namespace AutoGRAPHMobile
                     CarListPage carListPage = new CarListPage(masterDetail);
                     carListPage.SetManagerCarCellEvent(lrcg.managerEvent);
 
-                    carListPage.InitGroup(_account, lrcg.loadedGroup, gMapPage, lrcg.listCarBase);
+                    carListPage.InitGroup(account, lrcg.loadedGroup, gMapPage, lrcg.listCarBase);
                     // Setting the parent's _childPage blocks it from opening other pages while the
                     // chain is built.
                     rootPage.SetCarListPageExt(carListPage);

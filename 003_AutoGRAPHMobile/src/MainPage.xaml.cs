@@ -39,10 +39,10 @@ namespace AutoGRAPHMobile
 				Flyout = navigationPage;
 
 				mapPage = new MapPage (this);
-				var navigationPage2 = new NavigationPage(mapPage);
-				navigationPage2.BarBackgroundColor = (Color)Application.Current.Resources ["BarBackgroundColor"];
-				navigationPage2.BarTextColor = (Color)Application.Current.Resources ["BarTextColor"];
-				Detail = navigationPage2;
+				var mapNavigationPage = new NavigationPage(mapPage);
+				mapNavigationPage.BarBackgroundColor = (Color)Application.Current.Resources ["BarBackgroundColor"];
+				mapNavigationPage.BarTextColor = (Color)Application.Current.Resources ["BarTextColor"];
+				Detail = mapNavigationPage;
 
 				// Swiping is off on tablets; GestureEnabled and GestureDisabled only act on
 				// phones.

@@ -56,7 +56,7 @@ namespace AutoGRAPHMobile.Cells
                 Color textCarName = (Color)Application.Current.Resources["TextColorCarName"];
                 ParamStageResult param = stageResultItem.Parent;
 
-                string[] names = stageResultItem.GetValues();
+                string[] values = stageResultItem.GetValues();
 
                 int j = 0;
 
@@ -71,9 +71,9 @@ namespace AutoGRAPHMobile.Cells
                         arrayLabel[i].Text = param.strNames[j];
 
                         gNameValue.RowDefinitions[i + 1].Height = new GridLength(0, GridUnitType.Auto);
-                        // names is indexed by the same j as param.Names, so GetValues must return
+                        // values is indexed by the same j as param.Names, so GetValues must return
                         // at least that many entries.
-                        arrayLabel[i + 1].Text = names[j];
+                        arrayLabel[i + 1].Text = values[j];
 
                         j++;
                     }
@@ -94,19 +94,19 @@ namespace AutoGRAPHMobile.Cells
                     {
                         Height = new GridLength(0, GridUnitType.Auto)
                     });
-                    Label ll = GetNewLabel(param.strNames[j], LayoutOptions.FillAndExpand, textCarName, marginL2);
+                    Label label = GetNewLabel(param.strNames[j], LayoutOptions.FillAndExpand, textCarName, marginL2);
                     // Rows and labels grow together, so arrayLabel.Count is also the index of the
                     // row just added.
-                    gNameValue.Children.Add(ll, 0, arrayLabel.Count);
-                    arrayLabel.Add(ll);
+                    gNameValue.Children.Add(label, 0, arrayLabel.Count);
+                    arrayLabel.Add(label);
 
                     gNameValue.RowDefinitions.Add(new RowDefinition
                     {
                         Height = new GridLength(0, GridUnitType.Auto)
                     });
-                    ll = GetNewLabel(names[j], LayoutOptions.FillAndExpand, Color.Black, marginL);
-                    gNameValue.Children.Add(ll, 0, arrayLabel.Count);
-                    arrayLabel.Add(ll);
+                    label = GetNewLabel(values[j], LayoutOptions.FillAndExpand, Color.Black, marginL);
+                    gNameValue.Children.Add(label, 0, arrayLabel.Count);
+                    arrayLabel.Add(label);
                 }
             }
             else {

@@ -16,10 +16,10 @@ namespace AutoGRAPHMobile.Classes
         // Проверить равенство
         public override bool Equals(object obj)
         {
-            var fileObj = obj as ActionMenuItem;
+            var other = obj as ActionMenuItem;
             // Equality uses only the menu item type, so two items with different names or images
             // but the same type are equal.
-            return fileObj != null && fileObj.typeActionMenuItem == typeActionMenuItem;
+            return other != null && other.typeActionMenuItem == typeActionMenuItem;
         }
 
         // Наименование

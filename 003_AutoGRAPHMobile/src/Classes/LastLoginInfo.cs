@@ -45,10 +45,10 @@ namespace AutoGRAPHMobile.Classes
 		// Проверка равенства объектов
 		public override bool Equals(object obj)
 		{
-			var fileObj = obj as LastLoginInfo;
+			var other = obj as LastLoginInfo;
 			// Domain and login compare case-insensitively, password exactly; any null field on
 			// either side makes the objects unequal.
-			return fileObj != null && fileObj.domen != null && domen != null && fileObj.domen.ToLower() == domen.ToLower() && fileObj.login != null && login != null && fileObj.login.ToLower() == login.ToLower() && fileObj.password != null && password != null && fileObj.password == password;
+			return other != null && other.domen != null && domen != null && other.domen.ToLower() == domen.ToLower() && other.login != null && login != null && other.login.ToLower() == login.ToLower() && other.password != null && password != null && other.password == password;
 		}
 
 	}

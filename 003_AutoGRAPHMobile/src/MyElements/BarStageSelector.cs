@@ -209,9 +209,9 @@ namespace AutoGRAPHMobile.MyElements
             // Spreads the leftover width between items. With width 300, 5 items and 46-wide items:
             // 60 per slot, 14 spare, spacing 14 + 14/4 = 17.
             double startWidth = Width / _itemsToShow;
-            double ww = Math.Max(0, startWidth - ITEM_WIDTH);
+            double spareWidth = Math.Max(0, startWidth - ITEM_WIDTH);
             // A single item has no gap to spread the spare width over, so its spacing is zero.
-            _linearLayout.ItemSpacing = _itemsToShow > 1 ? (int)(ww + (ww / (_itemsToShow - 1))) : 0;
+            _linearLayout.ItemSpacing = _itemsToShow > 1 ? (int)(spareWidth + (spareWidth / (_itemsToShow - 1))) : 0;
 
             // Restores the previous scroll position only when the size actually changes, such as
             // on rotation.

@@ -388,13 +388,13 @@ namespace AutoGRAPHMobile.MyElements
                 if (_PanelShowing)
                 {
                     double X = _layout.Width - Width;
-                    double X_1 = X + panArgs.TotalDistance.X;
+                    double XMoved = X + panArgs.TotalDistance.X;
 
-                    if (X_1 > X)
+                    if (XMoved > X)
                     {
                         if (panArgs.TotalDistance.X > 10)
                         {
-                            Rectangle rectMove = new Rectangle(X_1, Y, Width, Height);
+                            Rectangle rectMove = new Rectangle(XMoved, Y, Width, Height);
                             this.LayoutTo(rectMove, 250, Easing.CubicOut);
                             return;
                         }

@@ -79,14 +79,14 @@ namespace AutoGRAPHMobile.Server
                             if (lastOnlineItem.Items != null)
                             {
                                 isFirstItemWithItems = true;
-                                JLastInfoItem add = new JLastInfoItem(lastOnlineItem);
-                                add.Init(true);
-                                qListJLastInfoItem.Add(add);
+                                JLastInfoItem jLastInfoItemHeader = new JLastInfoItem(lastOnlineItem);
+                                jLastInfoItemHeader.Init(true);
+                                qListJLastInfoItem.Add(jLastInfoItemHeader);
                                 for (Int32 j = 0; j < lastOnlineItem.Items.Length; ++j)
                                 {
-                                    JLastInfoItem add2 = new JLastInfoItem(lastOnlineItem.Items[j]);
-                                    add2.Init(false);
-                                    qListJLastInfoItem.Add(add2);
+                                    JLastInfoItem jLastInfoItemChild = new JLastInfoItem(lastOnlineItem.Items[j]);
+                                    jLastInfoItemChild.Init(false);
+                                    qListJLastInfoItem.Add(jLastInfoItemChild);
                                 }
                             }
                             else

@@ -56,17 +56,17 @@ namespace AutoGRAPHMobile.ViewModels
             // commercial.
             IsCommercialVersion = versionServer >= new Version(2021, 1, 1, 0);
 
-            List<OrganizationData> tempGroup = accountBase.organizations;
+            List<OrganizationData> tempOrganizations = accountBase.organizations;
 
             // A null organizations list from the server stays null here rather than becoming
             // empty; callers must check for null.
-            organizations = tempGroup != null ? new List<Organization>(tempGroup.Count) : null;
+            organizations = tempOrganizations != null ? new List<Organization>(tempOrganizations.Count) : null;
 
-            if (tempGroup != null)
+            if (tempOrganizations != null)
             {
-                for (int i = 0; i < tempGroup.Count; i++)
+                for (int i = 0; i < tempOrganizations.Count; i++)
                 {
-                    organizations.Add(new Organization(tempGroup[i]));
+                    organizations.Add(new Organization(tempOrganizations[i]));
                 }
             }
 

@@ -73,7 +73,7 @@ namespace AutoGRAPHMobile.Classes.Brands
 
             // The label shows the number with dashes for reading, while CallNumber gets digits
             // only; edit both strings together when the number changes.
-            ViewCellTapped mapViewCell1 = new ViewCellTapped
+            ViewCellTapped phoneCell = new ViewCellTapped
             {
                 View = new Label
                 {
@@ -90,7 +90,7 @@ namespace AutoGRAPHMobile.Classes.Brands
 
             // Tapping the e-mail address sends logs after a confirmation dialog rather than
             // opening a blank mail, the same action as the send-logs row in GetSupport.
-            ViewCellTapped mapViewCell2 = new ViewCellTapped
+            ViewCellTapped emailCell = new ViewCellTapped
             {
                 View = new Label
                 {
@@ -115,7 +115,7 @@ namespace AutoGRAPHMobile.Classes.Brands
 
             // The shown text and the opened URI are separate literals and have to be kept equal by
             // hand.
-            ViewCellTapped mapViewCell3 = new ViewCellTapped
+            ViewCellTapped dealerCell = new ViewCellTapped
             {
                 View = new Label
                 {
@@ -144,20 +144,20 @@ namespace AutoGRAPHMobile.Classes.Brands
 
             TableSection phoneSection = new TableSection(StringPhones.ToUpper())
             {
-                mapViewCell1
+                phoneCell
 
             };
             phoneSection.TextColor = separatorColor;
 
             TableSection emailSection = new TableSection(StringEMail.ToUpper())
             {
-                mapViewCell2
+                emailCell
             };
             emailSection.TextColor = separatorColor;
 
             TableSection dealerSection = new TableSection(StringOurDealers.ToUpper())
             {
-                mapViewCell3
+                dealerCell
             };
             dealerSection.TextColor = separatorColor;
             // Section order in the root sets the on-screen order: version, phone, e-mail, dealers.
@@ -190,7 +190,7 @@ namespace AutoGRAPHMobile.Classes.Brands
             Color separatorColor = Color.FromRgb(175, 175, 175);
             Color colorInfo = Color.FromRgb(48, 60, 73);
 
-            ViewCellTapped mapViewCell1 = new ViewCellTapped
+            ViewCellTapped writeEmailCell = new ViewCellTapped
             {
                 View = new Label
                 {
@@ -211,7 +211,7 @@ namespace AutoGRAPHMobile.Classes.Brands
 
             // Sends the logs to the same address as the about screen, again only after the user
             // confirms.
-            ViewCellTapped mapViewCell2 = new ViewCellTapped
+            ViewCellTapped sendLogsCell = new ViewCellTapped
             {
                 View = new Label
                 {
@@ -235,8 +235,8 @@ namespace AutoGRAPHMobile.Classes.Brands
 
             TableSection emailSection = new TableSection($"{StringEMail.ToUpper()}: {"support@fleetbrand.example".ToUpper()}")
             {
-                mapViewCell1,
-                mapViewCell2
+                writeEmailCell,
+                sendLogsCell
             };
             emailSection.TextColor = separatorColor;
 
