@@ -44,7 +44,7 @@ namespace AutoGRAPHMobile
             bLogin.callback = () => App.SetStartPage();
             bSettings.callback = () => { if (_childPage == null) ShowMenuPage(new MainMenu.SettingsPage()); };
             bAbout.callback = () => { if (_childPage == null) { MainMenu.AboutPage page = new MainMenu.AboutPage(); page.Init(_account); ShowMenuPage(page); } };
-            bSupport.callback = () => { if (_childPage == null) { MainMenu.SupportPage page = new MainMenu.SupportPage(); ShowMenuPage(page); } };
+            bSupport.callback = () => { if (_childPage == null) ShowMenuPage(new MainMenu.SupportPage()); };
 
             bPartnerInfo.callback = () =>
             {
@@ -72,7 +72,7 @@ namespace AutoGRAPHMobile
             };
             // On iOS the date selector is unfocused when the side menu opens or closes; Dispose
             // detaches this handler again.
-            if (Device.RuntimePlatform == "iOS" && _masterDetail != null)
+            if (Device.RuntimePlatform == Device.iOS && _masterDetail != null)
             {
                 _masterDetail.IsPresentedChanged += UnfocusSelectorDateTime;
             }
@@ -93,7 +93,7 @@ namespace AutoGRAPHMobile
 
             bPartnerInfo.IsVisible = App.BrandManager.ShowPartnerInfo(account.partnerInfo);
 
-            if (Device.RuntimePlatform == "iOS" && _globalMapPage != null)
+            if (Device.RuntimePlatform == Device.iOS && _globalMapPage != null)
             {
                 _globalMapPage.ShowSelectorMaps += UnfocusSelectorDateTime;
             }
@@ -137,7 +137,7 @@ namespace AutoGRAPHMobile
         }
         void UnfocusSelectorDateTime(object sender, EventArgs e)
         {
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 selectorDateTime.UnfocusSelectorDateTime();
             }
@@ -155,11 +155,11 @@ namespace AutoGRAPHMobile
         public override void Dispose()
         {
             // Guarded so a second Dispose call does not clear or unsubscribe twice.
-            if (!_disposable)
+            if (!_disposed)
             {
-                _disposable = true;
+                _disposed = true;
                 ClearChildPage();
-                if(Device.RuntimePlatform == "iOS")
+                if(Device.RuntimePlatform == Device.iOS)
                 {
                     if (_globalMapPage != null)
                     {

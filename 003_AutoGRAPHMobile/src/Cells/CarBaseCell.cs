@@ -189,7 +189,7 @@ namespace AutoGRAPHMobile.Cells
             if (e.TotalDistance.X < 0 && !IsSwipedCell)
                 if (stackLayout.Bounds.Left >= 0)
                 {
-                    var trig = Device.RuntimePlatform == "iOS" ? PANNING_OFFSET_IOS : PANNING_OFFSET_AND;
+                    var trig = Device.RuntimePlatform == Device.iOS ? PANNING_OFFSET_IOS : PANNING_OFFSET_AND;
                     if (e.TotalDistance.X < -trig)
                     {
                         // Once the finger passes the trigger distance the row stops following it
@@ -199,7 +199,7 @@ namespace AutoGRAPHMobile.Cells
                         // With trig = 40 and a full offset of 120, the time is 250 * 80 / 120 =
                         // 166 ms, so the rest of the open animation runs in proportion to the
                         // distance still left to travel.
-                        var timeOn = (uint) ((int) SWIPE_CELL_ON * (GetFullOffset() - trig) / GetFullOffset());
+                        var timeOn = (uint) (SWIPE_CELL_ON * (GetFullOffset() - trig) / GetFullOffset());
                         gSwipeListParam.SwipeCell.Execute(new SwipeCellItemParam(this, SWIPE_CELL_OFF, timeOn));
                         return;
                     }
@@ -224,7 +224,7 @@ namespace AutoGRAPHMobile.Cells
 
         protected void CarOnUp(DownUpEventArgs e)
         {
-            if (Device.RuntimePlatform == "Android" && IsTappedEnabled)
+            if (Device.RuntimePlatform == Device.Android && IsTappedEnabled)
             {
                 // On Android a vertical move of more than 2 units between down and up is treated
                 // as scrolling and cancels the tap.
@@ -406,9 +406,9 @@ namespace AutoGRAPHMobile.Cells
                 if (IsSwipedCell)
                 {
                     var point = args.downPoint.Center;
-                    var grid1 = GetStackLayoutOnlyButtom();
+                    var buttonsGrid = GetStackLayoutOnlyButtom();
 
-                    var c = DependencyService.Get<IManagerVisualElement>().GetCoordinates(grid1,
+                    var c = DependencyService.Get<IManagerVisualElement>().GetCoordinates(buttonsGrid,
                         gSwipeListParam.contentPage);
                     // A touch outside the button area, or when its coordinates cannot be found,
                     // closes the open row; a touch on the buttons leaves it open so the button can

@@ -34,7 +34,7 @@ namespace AutoGRAPHMobile.Cells
 
             // The side arrow opens the swipe from code instead of from a pan gesture.
             buttomToMap.callback = ()=> {
-                gSwipeListParam.SwipeCell.Execute(new SwipeCellItemParam(this, 200, 250));
+                gSwipeListParam.SwipeCell.Execute(new SwipeCellItemParam(this, SWIPE_CELL_OFF, SWIPE_CELL_ON));
             };
             buttomMap.callback = () =>
             {

@@ -35,7 +35,7 @@ namespace AutoGRAPHMobile.Cells
             // 200 and 250.
             buttomToMap.callback = () =>
             {
-                gSwipeListParam.SwipeCell.Execute(new SwipeCellItemParam(this, 200, 250));
+                gSwipeListParam.SwipeCell.Execute(new SwipeCellItemParam(this, SWIPE_CELL_OFF, SWIPE_CELL_ON));
             };
 
             buttomMap.callback = () =>

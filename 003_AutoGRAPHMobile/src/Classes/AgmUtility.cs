@@ -73,8 +73,8 @@ namespace AutoGRAPHMobile.Classes
                 return String.Format("{0}, ({1:d} {2}, {3})", _address, _distance, AGResources.StringM, _source);
             else
             {
-                float intDist = (_distance / 1000f);
-                return String.Format("{0}, ({1:f2} {2}, {3})", _address, intDist, AGResources.StringKm, _source);
+                float distKm = (_distance / 1000f);
+                return String.Format("{0}, ({1:f2} {2}, {3})", _address, distKm, AGResources.StringKm, _source);
             }
         }
 
@@ -240,7 +240,7 @@ namespace AutoGRAPHMobile.Classes
                 switch (statusesDefinedType)
                 {
                     case StatusesDefinedType.Condition:
-                        image = ModifyStatusIconsPath("StatusIcons", image);
+                        image = ModifyStatusIconsPath(ContentManager.BASE_STATUS_ICONS, image);
                         source = ContentManager.GetStatusIconsImageSource(image, isClone);
                         break;
                     case StatusesDefinedType.Device:
@@ -253,20 +253,20 @@ namespace AutoGRAPHMobile.Classes
                         // The folder rename runs before ModifyStatusIconsPath so the search for
                         // the base folder can find it.
                         image = image.Replace("Geo/", "GeoFenceIcons/");
-                        image = ModifyStatusIconsPath("GeoFenceIcons", image);
+                        image = ModifyStatusIconsPath(ContentManager.BASE_GEO_FENCE_ICONS, image);
                         source = ContentManager.GetStatusIconsImageSource(image, isClone);
                         break;
                     case StatusesDefinedType.Driver:
                         image = image.Replace("Driver/", "DriverIcons/");
-                        image = ModifyStatusIconsPath("DriverIcons", image);
+                        image = ModifyStatusIconsPath(ContentManager.BASE_DRIVER_ICONS, image);
                         source = ContentManager.GetStatusIconsImageSource(image, isClone);
                         break;
                     case StatusesDefinedType.Implement:
-                        image = ModifyStatusIconsPath("ImplementIcons", image);
+                        image = ModifyStatusIconsPath(ContentManager.BASE_IMPLEMENT_ICONS, image);
                         source = ContentManager.GetStatusIconsImageSource(image, isClone);
                         break;
                     case StatusesDefinedType.Task:
-                        image = ModifyStatusIconsPath("TaskIcons", image);
+                        image = ModifyStatusIconsPath(ContentManager.BASE_TASK_ICONS, image);
                         source = ContentManager.GetStatusIconsImageSource(image, isClone);
                         break;
                 }

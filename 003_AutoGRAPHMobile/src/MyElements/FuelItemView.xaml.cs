@@ -20,7 +20,7 @@ namespace AutoGRAPHMobile.MyElements
 
         object IMarkupExtension.ProvideValue(IServiceProvider serviceProvider)
         {
-            return ((IMarkupExtension<ContentView>)this).ProvideValue(serviceProvider);
+            return ProvideValue(serviceProvider);
         }
 
         private void FuelItemCell_BindingContextChanged(object sender, EventArgs e)

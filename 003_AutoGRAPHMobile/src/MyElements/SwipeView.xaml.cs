@@ -16,6 +16,6 @@ namespace AutoGRAPHMobile.MyElements
 		{
 			return this;
 		}
-		object IMarkupExtension.ProvideValue(IServiceProvider serviceProvider) => (this as IMarkupExtension<ContentView>).ProvideValue(serviceProvider);
+		object IMarkupExtension.ProvideValue(IServiceProvider serviceProvider) => ProvideValue(serviceProvider);
 	}
 }

@@ -118,7 +118,7 @@ namespace AutoGRAPHMobile.PopupPages
                     break;
             }
 
-            StackLayout sl = new StackLayout
+            Content = new StackLayout
             {
                 Spacing = 0,
                 Margin = new Thickness(40, 30),
@@ -131,7 +131,6 @@ namespace AutoGRAPHMobile.PopupPages
                                 grid,
                 },
             };
-            Content = sl;
             // Black at 40% alpha dims the page behind the popup.
             BackgroundColor = new Color(0, 0, 0, 0.4);
         }

@@ -51,15 +51,13 @@ namespace AutoGRAPHMobile.Server
                             //  An object of the vehicle
                             if (jArray[i].Value<bool>("IsCar"))
                             {
-                                CarBase item;
                                 try
                                 {
                                     VehicleData vehicleItem = jArray[i].ToObject<VehicleData>();
                                     Car car = new Car(vehicleItem);
                                     //  инициализация элемента списка
                                     car.InitCarBase(_account, managerEvent);
-                                    item = car;
-                                    listCarBase.Add(item);
+                                    listCarBase.Add(car);
                                 }
                                 catch (Exception e)
                                 {
@@ -68,8 +66,7 @@ namespace AutoGRAPHMobile.Server
                                     Car car = new Car(e.Message);
                                     //  инициализация элемента списка
                                     car.InitCarBase(_account, managerEvent);
-                                    item = car;
-                                    listCarBase.Add(item);
+                                    listCarBase.Add(car);
                                 }
                             }
                             //  An object of the group

@@ -42,7 +42,7 @@ namespace AutoGRAPHMobile.SignalR
             connection = new HubConnection(url);
 
             // -1 is the organisation header until UserLogin sets a real one.
-            SetHubConnectionHeaders(connection, -1);
+            SetHubConnectionHeaders(connection, RequestBuilder.NO_AG_ORGID);
             messagingHub = connection.CreateHubProxy("messagingHub");
             ConnectSignalr();
 
@@ -177,8 +177,8 @@ namespace AutoGRAPHMobile.SignalR
         {
             if (_connection != null)
             {
-                EditHeaderKey(_connection.Headers, "AG-OrgId", balancerOrgId.ToString());
-                EditHeaderKey(_connection.Headers, "AG-MarketType", RequestBuilder.StrMarketType);
+                EditHeaderKey(_connection.Headers, RequestBuilder.AG_ORGID, balancerOrgId.ToString());
+                EditHeaderKey(_connection.Headers, RequestBuilder.AG_MARKET_TYPE, RequestBuilder.StrMarketType);
             }
         }
 

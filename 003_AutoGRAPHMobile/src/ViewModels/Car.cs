@@ -213,8 +213,7 @@ namespace AutoGRAPHMobile.ViewModels
                 this.colorSpeed = AgmUtility.SetBackgroundColorSpeed(CarState.NODATA);
                 this.colorTextName = Color.FromHex("#C0C0C0");
                 this._matrix = AgmUtility.GetColorMatrix(0.2f);
-                var _color = Color.FromHex("#000000");
-                AgmUtility.EditColorMatrix(this._matrix, _color);
+                AgmUtility.EditColorMatrix(this._matrix, Color.FromHex("#000000"));
             }
 
             // Removes the Russian "ago" word and shortens day, second and minute units, for

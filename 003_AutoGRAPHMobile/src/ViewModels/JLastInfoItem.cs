@@ -61,7 +61,7 @@ namespace AutoGRAPHMobile.ViewModels
                     this.ColumnImageLength = new Xamarin.Forms.GridLength(0, GridUnitType.Auto);
 
                     // As with car statuses, only non-zero definedBy icons are tinted.
-                    if (!String.IsNullOrEmpty(colorHue) && (int)statusesDefinedType != 0)
+                    if (!String.IsNullOrEmpty(colorHue) && statusesDefinedType != StatusesDefinedType.Condition)
                     {
                         var color = Color.FromHex(colorHue);
                         AgmUtility.EditColorMatrix(this._matrix, color);

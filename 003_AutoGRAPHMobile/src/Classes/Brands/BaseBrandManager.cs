@@ -41,12 +41,12 @@ namespace AutoGRAPHMobile.Classes.Brands
         {
             switch (Device.RuntimePlatform)
             {
-                case "Android":
+                case Device.Android:
                     {
                         fontFamily = "RobotoCondensed-SK-Regular.ttf#Roboto Condensed";
                         break;
                     }
-                case "iOS":
+                case Device.iOS:
                     {
                         fontFamily = "Roboto Condensed";
                         break;

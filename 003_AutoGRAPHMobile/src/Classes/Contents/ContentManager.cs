@@ -30,7 +30,7 @@ namespace AutoGRAPHMobile.Classes.Contents
         internal static Xamarin.Forms.ImageSource ims = ImageSource.FromResource("AutoGRAPHMobile.Resources.Cars.default.01.png");
 
         // Картинка по умолчанию
-        static Xamarin.Forms.ImageSource NO_IMAGE = ImageSource.FromResource("AutoGRAPHMobile.Resources.Cars.NoImage.png");
+        static Xamarin.Forms.ImageSource NO_IMAGE = ImageSource.FromResource(PATH_NO_IMAGE);
 
         // Словарь иконок для автомобилей
         private static Dictionary<string, ImageSourcePropsBase> dictionaryCars = null;

@@ -113,7 +113,7 @@ namespace AutoGRAPHMobile.Classes.Contents
 
                     using (HttpClient client = new HttpClient(httpClientHandler))
                     {
-                        HttpClientAndContent.EditRequestHeaders(client.DefaultRequestHeaders, -1);
+                        HttpClientAndContent.EditRequestHeaders(client.DefaultRequestHeaders, RequestBuilder.NO_AG_ORGID);
 
                         client.Timeout = TimeSpan.FromSeconds(90);
 
@@ -347,8 +347,8 @@ namespace AutoGRAPHMobile.Classes.Contents
         /// <param name="reportPercent">Метод обратного вызова с % выполнения</param>
         private static void unzip(Stream stream, string strDestFolderPath, ReportPercentZip reportPercent)
         {
-            Encoding utf8 = Encoding.GetEncoding(866);
-            using (ZipArchive zip = new ZipArchive(stream, ZipArchiveMode.Read, true, utf8))
+            Encoding cp866 = Encoding.GetEncoding(866);
+            using (ZipArchive zip = new ZipArchive(stream, ZipArchiveMode.Read, true, cp866))
             {                
                 int entriesLoad = 0;
                 int entriesCount = zip.Entries.Count;
