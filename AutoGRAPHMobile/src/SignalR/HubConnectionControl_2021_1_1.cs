@@ -12,11 +12,13 @@ namespace AutoGRAPHMobile.SignalR
     {
         private class RetryPolicy : IRetryPolicy
         {
+            internal static readonly TimeSpan Delay = TimeSpan.FromSeconds(5);
+
             public TimeSpan? NextRetryDelay(RetryContext retryContext)
             {
                 // Retries every 5 s without limit, because a delay is always returned and never
                 // null.
-                return TimeSpan.FromSeconds(5);
+                return Delay;
             }
         }
 
@@ -83,7 +85,7 @@ namespace AutoGRAPHMobile.SignalR
             try
             {
                 // Repeats StartAsync until connected or cancelled; a failed start is logged and
-                // tried again after the same 5 s as the reconnects. Only cancellation ends the
+                // tried again after the reconnects' delay. Only cancellation ends the
                 // loop with an error result.
                 while (connection.State != HubConnectionState.Connected && !cancellationToken.IsCancellationRequested)
                 {
@@ -94,7 +96,7 @@ namespace AutoGRAPHMobile.SignalR
                     catch (Exception exc) when (!cancellationToken.IsCancellationRequested)
                     {
                         App.LoggingService.Error($"SignalRConnectTask 2021_1_1: {exc.Message}");
-                        await Task.Delay(TimeSpan.FromSeconds(5), cancellationToken);
+                        await Task.Delay(RetryPolicy.Delay, cancellationToken);
                     }
                 }
             }
